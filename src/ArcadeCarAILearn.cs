@@ -70,7 +70,7 @@ public class ArcadeCarAILearn : ArcadeCarControl
             agent.enabled = false;
             reset = true;
 
-            if (randomRaceTrack.raceType == RandomRaceTrack.Race.Circle)
+            if (randomRaceTrack.raceType == RandomRaceTrackV2.RaceType.race)
             {
                 reverse = false;
             }

@@ -396,6 +396,7 @@ public class PlayerData {
             GenerateChallenges(true);
             Debug.Log(GetSystemInfoJson());
             loaded = true;
+            Save();
             return;
         }
         PlayerData p = SaveGame.Load<PlayerData>(identifier, this);

@@ -30,9 +30,9 @@ public static class Extension
     /// </summary>
     public class SortByDistance : IComparer<Direction>
     {
-        private RandomRaceTrack.MapSegment current;
-        private RandomRaceTrack.MapSegment finish;
-        public SortByDistance(RandomRaceTrack.MapSegment t_current, RandomRaceTrack.MapSegment t_finish)
+        private RandomRaceTrackV2.MapSegment current;
+        private RandomRaceTrackV2.MapSegment finish;
+        public SortByDistance(RandomRaceTrackV2.MapSegment t_current, RandomRaceTrackV2.MapSegment t_finish)
         {
             current = t_current;
             finish = t_finish;
@@ -107,7 +107,7 @@ public static class Extension
     /// Direction class, otherwise it throws at run time. The result is a sort, not random, and
     /// equal distances come back in no fixed order.
     /// </summary>
-    public static void ShuffleDistance<Direction>(this IList<Direction> list, RandomRaceTrack.MapSegment current, RandomRaceTrack.MapSegment finish)
+    public static void ShuffleDistance<Direction>(this IList<Direction> list, RandomRaceTrackV2.MapSegment current, RandomRaceTrackV2.MapSegment finish)
     {
         var res = new List<Direction>(list);
         res.Sort((IComparer<Direction>)(object)new SortByDistance(current, finish));
