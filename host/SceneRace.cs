@@ -1,0 +1,9 @@
+// The race scene, Race.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void BuildRace()
+    {
+    }
+}
