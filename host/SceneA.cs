@@ -44,5 +44,7 @@ public static partial class Scenes
         menu.success = Node("success", canvas, false);
         menu.car_holder = Node("car_holder");
         menu.car_holder.AddComponent<Rotator>();
+        BuildSceneAFlow(canvas);
+        BuildSceneAExtras(canvas);
     }
 }

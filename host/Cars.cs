@@ -1,0 +1,43 @@
+// The car models, as the car prefabs hold them: a CarCustomization with blank placeholder parts
+// (8 front, 8 back, 8 middle, 24 base, 16 wheels), four wheel anchors and an effects object.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public const int car_count = 18;
+
+    static List<GameObject> Parts(string kind, int count, Transform parent)
+    {
+        List<GameObject> parts = new List<GameObject>();
+        for (int i = 0; i < count; i++)
+        {
+            parts.Add(Node(kind + " " + i, parent));
+        }
+        return parts;
+    }
+
+    public static CarCustomization CarModel(int car_id, Transform parent)
+    {
+        GameObject car = Node("car " + car_id, parent);
+        CarCustomization model = car.AddComponent<CarCustomization>();
+        model.car_front = Parts("front", 8, car.transform);
+        model.car_back = Parts("back", 8, car.transform);
+        model.car_midle = Parts("middle", 8, car.transform);
+        model.car_base = Parts("base", 24, car.transform);
+        model.wheels = new List<GameObject>();
+        foreach (GameObject wheel in Parts("wheel", 16, null))
+        {
+            model.wheels.Add(Engine.Prefab(wheel));
+        }
+        model.wheel_base = Parts("wheel anchor", 4, car.transform);
+        foreach (GameObject anchor in model.wheel_base)
+        {
+            anchor.AddComponent<MeshRenderer>();
+        }
+        model.effects = Node("effects", car.transform);
+        model.car_color = new List<Color> { Color.red, Color.yellow, Color.green };
+        model.base_color = new List<Color> { Color.red, Color.yellow, Color.green };
+        return model;
+    }
+}
