@@ -1,9 +1,25 @@
-// SceneA's way to the race: the SceneTransitioner to Race and the LoadingScreen.
+// SceneA's way to the race: the SceneTransitioner to Race, with the menu music it fades, the
+// LoadingScreen, and GameData kept under MasterManager so the race reads the menu's settings.
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
     static void BuildSceneAFlow(Transform canvas)
     {
+        GameObject.Find("GameData").transform.SetParent(GameObject.Find("MasterManager").transform, false);
+        GameObject transitioner = Node("SceneTransitioner");
+        AudioSource music = transitioner.AddComponent<AudioSource>();
+        music.loop = true;
+        SceneTransitioner flow = transitioner.AddComponent<SceneTransitioner>();
+        typeof(SceneTransitioner).GetField("sceneToTransitionTo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(flow, "Race");
+        flow.music = new List<AudioSource> { music };
+
+        LoadingScreen loading = Node("LoadingScreen").AddComponent<LoadingScreen>();
+        loading.panel = Ui<Canvas>("loading", loading.transform).gameObject;
+        loading.progress = Ui<Slider>("loading_progress", loading.panel.transform);
+        loading.panel.SetActive(false);
     }
 }

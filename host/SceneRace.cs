@@ -1,10 +1,154 @@
-// The race scene, Race.
+// The race scene, Race: network start, match flow, track generator, HUD, skill check, camera, the
+// player and bot prefabs, the car prefabs listed in a GameSetup, and Boost pickups.
+using System.Collections.Generic;
+using Mirror;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
     static void BuildRace()
     {
+        Node("EventSystem").AddComponent<EventSystem>();
+        Transform canvas = Ui<Canvas>("Canvas", null).transform;
+
+        UI_Manager uim = Node("UI_Manager").AddComponent<UI_Manager>();
+        uim.server_name = Label("server_name", canvas);
+        uim.timer = Label("timer", canvas);
+        uim.warmup_exta = Node("warmup_exta", canvas);
+        uim.warmup_text = Label("warmup_text", uim.warmup_exta.transform);
+        uim.StatsTable = Node("StatsTable", canvas, false);
+        uim.scoreDetail = Label("scoreDetail", uim.StatsTable.transform);
+        uim.kills = Label("kills", canvas);
+        uim.deaths = Label("deaths", canvas);
+        uim.points = Label("points", canvas);
+        uim.speed = Label("speed", canvas);
+        uim.score = Label("rank", canvas);
+        uim.progress = Ui<Slider>("fuel", canvas);
+        uim.health = Ui<Slider>("health", canvas);
+        uim.mode_message = Label("mode_message", canvas);
+        uim.mode_message.gameObject.SetActive(false);
+        uim.modes = Parts("mode icon", 4, canvas);
+        uim.PauseMenu = Node("PauseMenu", canvas, false);
+        uim.PauseClose = Ui<Button>("PauseClose", uim.PauseMenu.transform);
+        uim.PauseClose.onClick.AddListener(() => uim.PauseMenu.SetActive(false));
+
+        SkillCheck skillCheck = Node("SkillCheck").AddComponent<SkillCheck>();
+        skillCheck.panel = Node("skillcheck_panel", canvas, false);
+        skillCheck.needle = Ui<Slider>("skillcheck_needle", skillCheck.panel.transform);
+        skillCheck.zone = Ui<Slider>("skillcheck_zone", skillCheck.panel.transform);
+
+        GameObject cameraObject = Node("CameraCar");
+        cameraObject.tag = "MainCamera";
+        cameraObject.AddComponent<Camera>();
+        CameraCar cameraCar = cameraObject.AddComponent<CameraCar>();
+        cameraCar.photoMode = cameraObject.AddComponent<PhotoMode>();
+        cameraCar.photoMode.hud = canvas.gameObject;
+
+        RandomRaceTrackV2 track = Node("RandomRaceTrack").AddComponent<RandomRaceTrackV2>();
+        track.parts = new List<RoadPart>();
+        track.road = new List<GameObject>();
+        foreach (string kind in System.Enum.GetNames(typeof(RandomRaceTrackV2.Roads)))
+        {
+            RoadPart part = new RoadPart { data = new List<GameObject> { Tile(kind + " A"), Tile(kind + " B") } };
+            track.parts.Add(part);
+            track.road.Add(part.data[0]);
+        }
+        track.piece = new List<GameObject> { Engine.Prefab(Node("piece")), Engine.Prefab(Node("base")) };
+        track.music = new List<GameObject>();
+        foreach (string music in new[] { "music race", "music mayhem", "music parkour" })
+        {
+            GameObject source = Node(music, null, false);
+            source.AddComponent<AudioSource>().loop = true;
+            track.music.Add(source);
+        }
+        track.material = new Material();
+        track.scale = 10;
+
+        GameSetup gameSetup = ScriptableObject.CreateInstance<GameSetup>();
+        gameSetup.free_cars = new List<GameObject>();
+        gameSetup.premium_cars = new List<GameObject>();
+        for (int i = 0; i < car_count; i++)
+        {
+            gameSetup.free_cars.Add(CarPrefab(i));
+        }
+
+        GameObject player = Node("Player");
+        ArcadeCarHumanControl human = player.AddComponent<ArcadeCarHumanControl>();
+        human.fx_direction = Node("fx_direction", player.transform, false);
+        human.gameSetup = gameSetup;
+        GameObject bot = Node("Bot");
+        bot.AddComponent<ArcadeCarAIRace>().gameSetup = gameSetup;
+
+        GameFlowManager flow = Node("GameFlowManager").AddComponent<GameFlowManager>();
+        flow.uim = uim;
+        flow.bot_prefab = Engine.Prefab(bot);
+        flow.Canvas = new List<GameObject> { canvas.gameObject };
+        flow.countdown_audio = new List<AudioSource>();
+        foreach (string count in new[] { "3", "2", "1", "GO" })
+        {
+            AudioSource source = Node("countdown " + count, flow.transform).AddComponent<AudioSource>();
+            source.clip = AudioClip.Create(count, 35280, 1, 44100, false);
+            flow.countdown_audio.Add(source);
+        }
+
+        GameObject network = Node("NetworkManager");
+        network.AddComponent<NetworkManager>().playerPrefab = Engine.Prefab(player);
+        network.AddComponent<TelepathyTransport>();
+        network.AddComponent<NetworkStarter>();
+
+        foreach (Vector3 place in new[] { new Vector3(40, 10, 40), new Vector3(100, 30, 100), new Vector3(60, 50, 120) })
+        {
+            GameObject boost = Node("Boost");
+            boost.tag = "Boost";
+            boost.transform.position = place;
+            boost.AddComponent<BoxCollider>().isTrigger = true;
+            boost.AddComponent<PickUp>().fuel = 5;
+        }
         BuildRaceExtras();
+    }
+
+    static GameObject Tile(string name)
+    {
+        GameObject tile = Node(name);
+        tile.tag = "Segment";
+        BoxCollider area = tile.AddComponent<BoxCollider>();
+        area.isTrigger = true;
+        area.size = new Vector3(5, 15, 5);
+        tile.AddComponent<Segment>();
+        return Engine.Prefab(tile);
+    }
+
+    static GameObject CarPrefab(int car_id)
+    {
+        CarCustomization model = CarModel(car_id, null);
+        GameObject car = model.gameObject;
+        car.tag = "Player";
+        car.AddComponent<Rigidbody>();
+        BoxCollider body = car.AddComponent<BoxCollider>();
+        body.isTrigger = true;
+        body.size = new Vector3(2, 1, 4);
+        ArcadeCar arcadeCar = car.AddComponent<ArcadeCar>();
+        for (int i = 0; i < 4; i += 2)
+        {
+            arcadeCar.axles.Add(new ArcadeCar.Axle { wheelVisualLeft = Node("wheel", model.wheel_base[i].transform), wheelVisualRight = Node("wheel", model.wheel_base[i + 1].transform) });
+        }
+        CarDamager damager = car.AddComponent<CarDamager>();
+        damager.OnDeath = new ArcadeCarControlEvent();
+        damager.OnKill = new ArcadeCarControlEvent();
+        damager.OnOther = new GameObjectEvent();
+        damager.OnOtherStay = new GameObjectEvent();
+        damager.OnWallColl = new CollisionEvent();
+        damager.OnFail = new UnityEngine.Events.UnityEvent();
+        damager.visualize = Parts("mode visual", 4, car.transform);
+        damager.human = Node("human", car.transform, false);
+        damager.first = Node("crown", car.transform, false);
+        damager.trails = new List<GameObject>();
+        NamePlate plate = car.AddComponent<NamePlate>();
+        plate.canvas = Ui<Canvas>("name plate", car.transform);
+        plate.gameName = Label("plate_name", plate.canvas.transform);
+        plate.ranking = Label("plate_rank", plate.canvas.transform);
+        return Engine.Prefab(car);
     }
 }

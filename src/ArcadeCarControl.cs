@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Mirror;
 
@@ -14,6 +15,8 @@ public class ArcadeCarControl : NetworkBehaviour
     public GameObject force_spawn;
     public CarDamager carDamager;
     public CarCustomization carCustomization;
+    public GameSetup gameSetup;
+    public float respawn_delay = 3f;
 
     [Header("Player")]
     [SyncVar]
@@ -34,6 +37,7 @@ public class ArcadeCarControl : NetworkBehaviour
     [SyncVar]
     public int lives = 1;
     public int livesMax = 1;
+    public int kill_points = 10;
 
     [Header("Fuel and modes")]
     [SyncVar]
@@ -50,6 +54,8 @@ public class ArcadeCarControl : NetworkBehaviour
     public RandomRaceTrackV2 randomRaceTrack;
     public string segmentTag = "Segment";
     public float[] detection = { 100f, 100f, 100f, 100f };
+
+    float respawn_timer;
 
     public bool Networkhuman
     {
@@ -106,6 +112,11 @@ public class ArcadeCarControl : NetworkBehaviour
     [Command]
     public void CmdDeSetAc()
     {
+        if (ac != null)
+        {
+            Destroy(ac.gameObject);
+            ac = null;
+        }
     }
 
     [Command]
@@ -126,14 +137,45 @@ public class ArcadeCarControl : NetworkBehaviour
 
     public virtual void OnKill(ArcadeCarControl victim)
     {
+        if (!isServer || victim == null || victim == this)
+        {
+            return;
+        }
+        kills++;
+        Networkpoints = points + kill_points;
     }
 
     public virtual void OnDeath(ArcadeCarControl killer)
     {
+        if (!isServer || ac == null)
+        {
+            return;
+        }
+        deaths++;
+        Networklives = 0;
+        if (playerData != null)
+        {
+            playerData.total_deaths++;
+        }
+        Destroy(ac.gameObject);
+        respawn_timer = respawn_delay;
     }
 
     public virtual void OnOther(GameObject other)
     {
+        if (other.tag == segmentTag && playerData != null)
+        {
+            playerData.total_segments++;
+        }
+        PickUp pickUp = other.GetComponent<PickUp>();
+        if (isServer && pickUp != null && !burn)
+        {
+            Networkfuel = fuel + pickUp.fuel;
+            burn = true;
+            Networkmode = 3;
+            ShowBurn(mode);
+            Invoke("EndBurn", pickUp.timer);
+        }
     }
 
     public virtual void OnOtherStay(GameObject other)
@@ -146,5 +188,105 @@ public class ArcadeCarControl : NetworkBehaviour
 
     public virtual void ShowBurn(int mode)
     {
+    }
+
+    void EndBurn()
+    {
+        burn = false;
+        Networkmode = 0;
+        ShowBurn(mode);
+    }
+
+    void Awake()
+    {
+        if (gameFlowManager == null)
+        {
+            gameFlowManager = FindObjectOfType<GameFlowManager>();
+        }
+        if (randomRaceTrack == null)
+        {
+            randomRaceTrack = FindObjectOfType<RandomRaceTrackV2>();
+        }
+    }
+
+    void FixedUpdate()
+    {
+        if (gameFlowManager != null && gameFlowManager.players != null)
+        {
+            ranking = gameFlowManager.players.IndexOf(this) + 1;
+        }
+
+        if (!isServer)
+        {
+            return;
+        }
+
+        if (ac == null)
+        {
+            respawn_timer -= Time.deltaTime;
+            if (respawn_timer <= 0)
+            {
+                SpawnCar();
+            }
+            return;
+        }
+
+        // Boost runs in modes 1 and 3 while there is fuel; the tank refills while neither boosting
+        // nor jumping, and mode 3 burns no fuel.
+        ac.boost = (mode == 1 || mode == 3) && fuel > 0.1f;
+        if (ac.boost && mode != 3)
+        {
+            Networkfuel = fuel - Time.deltaTime;
+        }
+        else if (!ac.boost && !ac.jump && fuel < fuelMax)
+        {
+            Networkfuel = Mathf.Min(fuelMax, fuel + Time.deltaTime / fuel_regen_modif);
+        }
+    }
+
+    void SpawnCar()
+    {
+        List<RandomRaceTrackV2.MapSegment> path = randomRaceTrack != null ? randomRaceTrack.path : null;
+        if (force_spawn == null && (path == null || path.Count == 0))
+        {
+            return;
+        }
+        GameObject at = force_spawn != null ? force_spawn : path[Random.Range(0, path.Count)].gameObject;
+
+        List<GameObject> cars = new List<GameObject>(gameSetup.free_cars);
+        cars.AddRange(gameSetup.premium_cars);
+        GameObject car = Instantiate(cars[prefab_id]);
+        car.transform.position = at.transform.position;
+        if (path != null && path.Count > 1)
+        {
+            int i = path.FindIndex(s => s.gameObject == at) + path.Count;
+            Vector3 ahead = path[(i + 1) % path.Count].gameObject.transform.position - path[(i - 1) % path.Count].gameObject.transform.position;
+            ahead.y = 0;
+            if (ahead != Vector3.zero)
+            {
+                car.transform.rotation = Quaternion.LookRotation(ahead);
+            }
+        }
+
+        ac = car.GetComponent<ArcadeCar>();
+        carCustomization = car.GetComponent<CarCustomization>();
+        carCustomization.random_car = !human;
+        carDamager = car.GetComponent<CarDamager>();
+        carDamager.owner = this;
+        carDamager.OnDeath.AddListener(OnDeath);
+        carDamager.OnKill.AddListener(OnKill);
+        carDamager.OnOther.AddListener(OnOther);
+        carDamager.OnOtherStay.AddListener(OnOtherStay);
+        carDamager.OnFail.AddListener(OnFail);
+        Networklives = livesMax;
+        NetworkServer.Spawn(car);
+    }
+
+    void OnDestroy()
+    {
+        if (ac != null)
+        {
+            Destroy(ac.gameObject);
+        }
     }
 }

@@ -26,11 +26,12 @@ public class ArcadeCar : MonoBehaviour
 
     const float MaxSpeed = 40f;
     const float BoostSpeed = 60f;
-    const float MaxReverseSpeed = 15f;
+    const float MaxReverseSpeed = 10f;
     const float Acceleration = 15f;
     const float BoostAcceleration = 30f;
     const float CoastDeceleration = 5f;
     const float BrakeDeceleration = 25f;
+    const float HandBrakeSpeed = 5f;
     const float TurnRate = 90f;
     const float AirTurnRate = 60f;
     const float JumpSpeed = 6f;
@@ -66,7 +67,7 @@ public class ArcadeCar : MonoBehaviour
         float throttle = Math.Clamp(speed, -1f, 1f);
         if (handBrake)
         {
-            forwardSpeed = MoveTowards(forwardSpeed, 0f, BrakeDeceleration * dt);
+            forwardSpeed = MoveTowards(forwardSpeed, throttle * HandBrakeSpeed, BrakeDeceleration * dt);
         }
         else if (throttle > 0f)
         {

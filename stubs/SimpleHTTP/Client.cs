@@ -1,4 +1,4 @@
-// Stand-in for the SimpleHTTP library (not available here): sends a request through System.Net.Http and lets a coroutine wait for the answer.
+// Stand-in for the SimpleHTTP library (not available here): sends a request through System.Net.Http; the answer arrives within the frame (time here is simulated) and the coroutine goes on the next one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,11 +25,8 @@ namespace SimpleHTTP
             response = null;
             error = null;
             successful = false;
-            Task task = Exchange(request);
-            while (!task.IsCompleted)
-            {
-                yield return null;
-            }
+            Exchange(request).Wait();
+            yield return null;
         }
 
         public bool IsSuccessful()

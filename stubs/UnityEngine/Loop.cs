@@ -103,7 +103,11 @@ namespace UnityEngine
                 destroyQueue.Remove(entry);
                 DestroyNow(entry.target);
             }
-            if (pendingScene != null)
+            if (pendingOperation != null && pendingOperation.progress < 0.9f)
+            {
+                pendingOperation.progress += 0.1f;
+            }
+            else if (pendingScene != null)
             {
                 string scene = pendingScene;
                 AsyncOperation operation = pendingOperation;
@@ -149,6 +153,7 @@ namespace UnityEngine
             activeScene = "";
             quitting = false;
             Input.Reset();
+            Cursor.visible = true;
             Mirror.NetworkServer.active = false;
             Mirror.NetworkClient.active = false;
         }

@@ -15,6 +15,7 @@ namespace Artalk.Xmpp.Client
             this.hostname = hostname;
             this.username = username;
             Im = new XmppIm();
+            Im.Refused += reason => Error?.Invoke(this, new ErrorEventArgs(reason));
             Jid = new Jid(username + "@" + hostname);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Artalk.Xmpp client library (not available here): the instant-messaging layer; a group-chat message to a joined room comes back from room/nick.
+// Stand-in for the Artalk.Xmpp client library (not available here): the instant-messaging layer; a group-chat message to a joined room comes back from room/nick; any other room refuses it with an error.
 using System;
 using Artalk.Xmpp.Core;
 
@@ -15,6 +15,8 @@ namespace Artalk.Xmpp.Im
 
         public event EventHandler<MessageEventArgs> Message;
 
+        internal event Action<string> Refused;
+
         public void SendMessage(Message message)
         {
             if (!core.Connected)
@@ -28,6 +30,7 @@ namespace Artalk.Xmpp.Im
             string nick = core.NickInRoom(message.To);
             if (nick == null)
             {
+                Refused?.Invoke("not-acceptable: only occupants may send messages to " + message.To);
                 return;
             }
             Jid from = new Jid(message.To.Bare + "/" + nick);

@@ -1,0 +1,276 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+    static PlayerData Data
+    {
+        get { return Find<MasterManager>().playerData; }
+    }
+
+
+    [Fact]
+    public void MainMenuChangesNameHostGameTypeAndModeAndKeepsThem()
+    {
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.ChangeUserName Ada");
+        GameHost.Execute("MenuManager.ChangeHostAddr 10.0.0.5");
+        GameHost.Execute("MenuManager.SetGameType 1");
+        Assert.Equal(RandomRaceTrackV2.RaceType.mayhem, Find<MasterManager>().raceType);
+        GameHost.Execute("MenuManager.JoinGame");
+        Assert.False(Jaltevel.GameMaster.local_game);
+        GameHost.Execute("MenuManager.HostlGame");
+        Assert.True(Jaltevel.GameMaster.local_game);
+        GameHost.Execute("MenuManager.Settings");
+        Assert.True(Find<GameData>().settings.activeSelf);
+        GameHost.Execute("MenuManager.Quit");
+        Assert.True(Engine.quitting);
+
+        GameHost.Boot();
+        Assert.Equal(("Ada", "10.0.0.5"), (Find<MenuManager>().username.text, Find<MenuManager>().hostAddr.text));
+    }
+
+    [Theory]
+    [InlineData("thunder", 4, 1)]
+    [InlineData("sparrow", 4, 1)]
+    [InlineData("glider", 5, 1)]
+    [InlineData("ember", 0, 1)]
+    [InlineData("partpack", -1, 14)]
+    [InlineData("HardPoly", -1, 8)]
+    [InlineData("HardPoly_2", -1, 20)]
+    [InlineData("nothing", -1, 0)]
+    public void PromoCodesAddTheirItemsAndCarCodesEquipAndShowTheCar(string code, int car, int added)
+    {
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.SubmitCode " + code);
+        Assert.Equal(added, Data.items.Count);
+        Assert.Equal(added > 0, Find<MenuManager>().success.activeSelf);
+        int shown = car < 0 ? 0 : car;
+        Assert.Equal(new[] { shown }, Enumerable.Range(0, Scenes.car_count).Where(i => Find<ShopManager>().carCustomization[i].gameObject.activeSelf));
+        Assert.Equal(shown, Data.equiped.car_id);
+    }
+
+    [Fact]
+    public void SettingsAreAppliedSavedAndShownOnTheNextStart()
+    {
+        GameHost.Boot();
+        GameData data = Find<GameData>();
+        GameHost.Execute("GameData.ChangeVolume 0.5");
+        Assert.True(data.masterMixer.GetFloat("MasterVolume", out float volume));
+        Assert.Equal(Mathf.Log(0.5f) * 20, volume, 3);
+        GameHost.Execute("GameData.ChangeResolution 1");
+        Assert.Equal(1280, Screen.width);
+        GameHost.Execute("GameData.ChangeQuality 2");
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        GameHost.Execute("GameData.ToggleFullScreen true");
+        Assert.True(Screen.fullScreen);
+        GameHost.Execute("GameData.ToggleDebug true");
+        Assert.True(data.FPSCounter.activeSelf && data.LogDebug.activeSelf);
+        GameHost.Execute("GameData.ToggleRear false");
+        GameHost.Execute("GameData.ToggleRadar false");
+        GameHost.Execute("GameData.ToggleScreenshot true");
+        GameHost.Execute("GameData.ScaleChange 3");
+        Assert.Equal("75", data.scaleValue.text);
+
+        GameHost.Boot();
+        data = Find<GameData>();
+        Assert.Equal(0.5f, data.volume.value);
+        Assert.Equal(3, data.scale.value);
+        Assert.True(data.fullscreen.isOn && data.debug.isOn && data.gameSettings.screenshot);
+        Assert.False(data.rearView.isOn || data.radarView.isOn);
+        Assert.Equal(2, data.quality.GetComponent<Dropdown>().value);
+        Assert.Equal(1, data.resolution.GetComponent<Dropdown>().value);
+        Screen.SetResolution(800, 600, false);
+        QualitySettings.SetQualityLevel(5, true);
+        GameHost.Execute("GameData.SetSettings");
+        Assert.Equal((1280, 720, true, 2), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
+    }
+
+    static Item[] ShopItems()
+    {
+        return Find<ShopManager>().item_holder.GetComponentsInChildren<Item>();
+    }
+
+    static void Restart(System.Action<PlayerData> change)
+    {
+        Data.last_login = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        change(Data);
+        Data.Save();
+        GameHost.Boot();
+    }
+
+    [Fact]
+    public void PendingRewardsAreGrantedOnceThenRebuiltAndBoughtDeletedEquippedAndPreviewed()
+    {
+        GameHost.Boot();
+        Restart(d => d.next_rewards = 3);
+        Assert.Equal(3, ShopItems().Length);
+        Assert.True(Find<ShopManager>().new_reward.activeSelf);
+        Assert.Equal((0, 3, 3), (Data.next_rewards, Data.rewards.Count, Data.total_rewards));
+        string[] names = ShopItems().Select(i => i.id.text).ToArray();
+
+        GameHost.Boot();
+        Item[] items = ShopItems();
+        Assert.Equal(names, items.Select(i => i.id.text));
+        Assert.Equal(3, Data.total_rewards);
+        Assert.False(Find<ShopManager>().new_reward.activeSelf);
+
+        items[0].Buy();
+        Assert.Equal((1, 2, 1, 1), (Data.items.Count, Data.rewards.Count, Data.total_cars, Data.total_delete));
+        items[1].Delete();
+        Assert.Equal(2, Data.total_delete);
+        GameHost.Execute("wait 0.1");
+        Assert.Single(ShopItems());
+
+        Item last = items[2];
+        CarCustomization[] cars = Find<ShopManager>().carCustomization.ToArray();
+        int shown = System.Array.FindIndex(cars, c => c.gameObject.activeSelf);
+        last.Preview();
+        Assert.True(cars[last.car_id].gameObject.activeSelf);
+        last.PreviewEnd();
+        Assert.Equal(new[] { shown }, Enumerable.Range(0, cars.Length).Where(i => cars[i].gameObject.activeSelf));
+        last.Equip();
+        GameHost.Boot();
+        Assert.Equal(last.car_id, Data.equiped.car_id);
+        Assert.True(Find<ShopManager>().carCustomization[last.car_id].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void RankAndLevelMilestonesGrantTheirCarsOnceAndRewardManagerShowsTwoItems()
+    {
+        GameHost.Boot();
+        Assert.Equal(2, Find<RewardManager>().item_holder.GetComponentsInChildren<Item>().Length);
+        Restart(d => { d.total_points = 10000; d.level = 51; });
+        Assert.Equal((1, 1), (Data.rank_reward, Data.level_reward));
+        Assert.Equal(new[] { 15, 16 }, Data.rewards.Select(r => r.car_id));
+        Assert.All(ShopItems(), i => Assert.Equal(Item.Kind.preset, i.kind));
+        Assert.EndsWith("MENTU", ShopItems()[0].id.text);
+        Assert.True(Find<ShopManager>().rank_reward.activeSelf && Find<ShopManager>().level_reward.activeSelf);
+        GameHost.Boot();
+        Assert.Equal(2, Data.rewards.Count);
+    }
+
+    [Fact]
+    public void GarageHasASegmentPerCarAndPagesThroughTheOnesWithItems()
+    {
+        GameHost.Boot();
+        GarageManager garage = Find<GarageManager>();
+        Assert.Equal(Enumerable.Range(1, Scenes.car_count).Select(i => "CAR " + i), garage.item_holder.Select(s => s.header.text));
+        GameHost.Execute("MenuManager.SubmitCode partpack");
+        GameHost.Execute("MenuManager.SubmitCode HardPoly_2");
+        GameHost.Execute("GarageManager.Refresh");
+        GameHost.Execute("GarageManager.Refresh");
+        int[] shown() => Enumerable.Range(0, Scenes.car_count).Where(i => garage.item_holder[i].gameObject.activeSelf).ToArray();
+        Assert.Equal(new[] { 13 }, shown());
+        Assert.Equal((14, 20), (garage.item_holder[13].amount, garage.item_holder[17].amount));
+        GameHost.Execute("GarageManager.Next");
+        Assert.Equal(new[] { 17 }, shown());
+        Assert.Equal(20, garage.item_holder[17].item_holder.GetComponentsInChildren<Item>().Length);
+        GameHost.Execute("GarageSegment.Next");
+        Assert.Equal(new[] { 13 }, shown());
+        GameHost.Execute("GarageSegment.Previous");
+        Assert.Equal(new[] { 17 }, shown());
+
+        Item premium = garage.item_holder[17].item_holder.GetComponentInChildren<Item>();
+        Assert.True(premium.blocked.gameObject.activeSelf && !premium.button.gameObject.activeSelf);
+        premium.Blocked();
+        Assert.True(Find<MenuManager>().premium.activeSelf);
+    }
+
+    [Fact]
+    public void CarPartsAndColoursAreSetSavedRestoredHiddenAndShown()
+    {
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.SubmitCode thunder");
+        CarCustomization car = Find<CarCustomization>();
+        Assert.Equal(4, Find<ShopManager>().carCustomization.IndexOf(car));
+        Assert.True(car.car_base[21].activeSelf);
+        car.SetPart(1, 2, 3, 4, 5);
+        car.SavePart();
+        car.SetPart(6, 6, 6, 6, 6);
+        Assert.Equal(1, car.car_front.Count(p => p.activeSelf));
+        car.RestorePart();
+        GameHost.Execute("wait 0.1");
+        Assert.True(car.car_front[1].activeSelf && car.car_back[2].activeSelf && car.car_midle[3].activeSelf && car.car_base[4].activeSelf);
+        Assert.False(car.car_base[6].activeSelf);
+        Assert.All(car.wheel_base, w => Assert.Equal("wheel 5(Clone)", w.transform.GetChild(0).name));
+        Assert.False(car.isSet(Data.equiped));
+        car.Hide();
+        Assert.False(car.car_front[1].activeSelf || car.car_base[4].activeSelf || car.effects.activeSelf);
+        car.Show();
+        Assert.True(car.car_front[1].activeSelf && car.car_base[4].activeSelf && car.effects.activeSelf && !car.out_of_range);
+        car.SetParts();
+        Assert.True(car.isSet(Data.equiped));
+
+        car.SetColor(-1, 2);
+        car.SetColor(1, -1, 1);
+        Assert.Equal((2, 1, 0), (car.colors[1].main, car.colors[1].alt, car.colors[0].alt));
+    }
+
+    [Fact]
+    public void ChallengesShowProgressAndOnlyAFinishedOneIsClaimed()
+    {
+        GameHost.Boot();
+        ChallengeItem[] items = Object.FindObjectsOfType<ChallengeItem>();
+        Assert.Equal(Data.challenges.Select(c => c.text), items.Select(i => i.label.text));
+        Assert.All(items, i => Assert.Equal(0, i.progress.value));
+        items[1].Claim();
+        Assert.Equal(3, Data.challenges.Count);
+        items[0].challengeData.progress = 100;
+        items[0].Claim();
+        Assert.Equal((2, 1, 0, 1), (Data.challenges.Count, Data.total_challenges, Data.next_rewards, Data.rewards.Count));
+        Assert.Single(ShopItems());
+        items[1].Delete();
+        GameHost.Execute("wait 0.1");
+        Assert.Single(Object.FindObjectsOfType<ChallengeItem>());
+
+        Restart(d => { });
+        Assert.Equal((1, 1, 1), (Data.challenges.Count, Data.total_challenges, Data.rewards.Count));
+    }
+
+    static UI_Controls[] Rows()
+    {
+        return Find<PlayerControls>().uic_holder.GetComponentsInChildren<UI_Controls>();
+    }
+
+    static void Click(Button button)
+    {
+        button.Select();
+        GameHost.Execute("press Mouse0");
+        GameHost.Execute("release Mouse0");
+    }
+
+    static void Rebind(Button button, string key)
+    {
+        Click(button);
+        Assert.Equal("Replacing key", Find<PlayerControls>().change.text);
+        GameHost.Execute("press " + key);
+        GameHost.Execute("release " + key);
+        GameHost.Execute("wait 0.6");
+    }
+
+    [Fact]
+    public void AKeyIsRebound_EscapeCancels_AndSaveLoadResetWork()
+    {
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.Settings");
+        PlayerControls controls = Find<PlayerControls>();
+        Assert.Equal(controls.playerActions.Actions.Select(a => a.Name), Rows().Select(r => r.control_name.text));
+        Assert.Equal(("Keyboard: W", "Controller: RightTrigger"), (Rows()[0].control_keyboard.text, Rows()[0].control_gamepad.text));
+        Rebind(Rows()[0].change_keyboard, "K");
+        Rebind(Rows()[1].change_keyboard, "Escape");
+        Assert.Equal(("Keyboard: K", "Keyboard: S", "Controls"), (Rows()[0].control_keyboard.text, Rows()[1].control_keyboard.text, controls.change.text));
+        Click(controls.save);
+
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.Settings");
+        controls = Find<PlayerControls>();
+        Assert.Equal("Keyboard: K", Rows()[0].control_keyboard.text);
+        Click(controls.reset);
+        Assert.Equal("Keyboard: W", controls.playerActions.Actions[0].Bindings[0].ToString());
+        Click(controls.load);
+        Assert.Equal("Keyboard: K", controls.playerActions.Actions[0].Bindings[0].ToString());
+    }
+}

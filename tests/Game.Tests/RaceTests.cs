@@ -1,0 +1,239 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Jaltevel;
+using Mirror;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests : GameTest
+{
+    static void Play(params string[] lines)
+    {
+        GameHost.Boot();
+        foreach (string line in lines)
+        {
+            GameHost.Execute(line);
+        }
+        GameHost.Execute("SceneTransitioner.Transition");
+        GameHost.Execute("wait 1");
+    }
+
+    static RandomRaceTrackV2 Track()
+    {
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        Stopwatch clock = Stopwatch.StartNew();
+        while (track.path == null && clock.Elapsed.TotalSeconds < 30)
+        {
+            System.Threading.Thread.Sleep(2);
+            Engine.Step();
+        }
+        return track;
+    }
+
+    static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 5000 && !done(); i++)
+        {
+            Engine.Step();
+        }
+    }
+
+    static ArcadeCarHumanControl Started(params string[] lines)
+    {
+        Play(lines.Append("MenuManager.LocalGame").ToArray());
+        Track();
+        GameHost.Execute("wait 36");
+        Assert.False(Find<GameFlowManager>().warmup);
+        return Find<ArcadeCarHumanControl>();
+    }
+
+    [Fact]
+    public void LocalGameHostsAndJoinConnectsToTheMenuHost()
+    {
+        Play("MenuManager.LocalGame");
+        Assert.True(NetworkServer.active && NetworkClient.active);
+        Assert.True(Find<ArcadeCarHumanControl>().hasAuthority);
+
+        Play("MenuManager.ChangeHostAddr 10.0.0.5", "MenuManager.JoinGame");
+        Assert.True(NetworkClient.active && !NetworkServer.active);
+        Assert.Equal("10.0.0.5", Find<NetworkManager>().networkAddress);
+        Assert.Null(Find<ArcadeCarHumanControl>());
+    }
+
+    [Fact]
+    public void WithoutMenuSettingsTheRaceJoinsTheListedServerOrServesFromSettings()
+    {
+        GameHost.Boot();
+        Assert.False(GameMaster.start_server);
+        ServerListItem item = new GameObject("server").AddComponent<ServerListItem>();
+        item.host = "10.1.2.3";
+        item.port = "7001";
+        GameHost.Execute("ServerListItem.Connect");
+        Assert.False(GameMaster.local_game);
+        Engine.Reset();
+        GameHost.Execute("scene Race");
+        GameHost.Execute("wait 1");
+        Assert.True(NetworkClient.active && !NetworkServer.active);
+        Assert.Equal("10.1.2.3", Find<NetworkManager>().networkAddress);
+        Assert.Equal(7001, Find<TelepathyTransport>().port);
+
+        GameMaster.load_settings();
+        GameMaster.start_server = true;
+        Engine.Reset();
+        GameHost.Execute("scene Race");
+        GameHost.Execute("wait 1");
+        GameMaster.load_settings();
+        Assert.True(NetworkServer.active && !NetworkClient.active);
+        Assert.Equal(7777, Find<TelepathyTransport>().port);
+        Assert.Null(Find<ArcadeCarHumanControl>());
+    }
+
+    [Fact]
+    public void ServerLaysAClosedTrackOfEachTypeThatAClientRebuildsFromTheString()
+    {
+        string layout = null;
+        Vector3[] cells = null;
+        for (int type = 0; type < 3; type++)
+        {
+            Play("MenuManager.SetGameType " + type, "MenuManager.LocalGame");
+            RandomRaceTrackV2 track = Track();
+            Assert.Equal((RandomRaceTrackV2.RaceType)type, track.raceType);
+            Assert.True(track.music[type].activeSelf);
+            Assert.True(track.path.Count > 4);
+            Assert.All(track.path, s => Assert.Equal("Segment", s.gameObject.tag));
+            Assert.All(track.path.Zip(track.path.Skip(1).Append(track.path[0])), p => Assert.True(Vector3.Distance(p.First.ToVector(), p.Second.ToVector()) < 3));
+            Assert.Equal(type == 1, track.cross_id >= 0);
+            layout = track.string_track;
+            cells = track.path.Select(s => s.ToVector()).ToArray();
+        }
+
+        Play("MenuManager.JoinGame");
+        RandomRaceTrackV2 client = Find<RandomRaceTrackV2>();
+        Assert.Null(client.path);
+        client.string_track = layout;
+        GameHost.Execute("wait 0.1");
+        Assert.Equal(cells, client.path.Select(s => s.ToVector()));
+        Assert.All(client.path, s => Assert.Equal(s.ToVector() * client.scale, s.gameObject.transform.position));
+    }
+
+    [Fact]
+    public void MatchWarmsUpFillsWithBotsCountsDownRanksEndsRewardsAndRestarts()
+    {
+        Play("MenuManager.LocalGame");
+        GameFlowManager flow = Find<GameFlowManager>();
+        UI_Manager uim = Find<UI_Manager>();
+        Assert.Equal("WARMUP", uim.timer.text);
+        Assert.Equal("Looking for players 1/4", uim.warmup_text.text);
+        GameHost.Execute("wait 30.5");
+        Assert.Equal(3, Object.FindObjectsOfType<ArcadeCarAIRace>().Length);
+        Assert.True(flow.warmup);
+        Assert.Contains(flow.countdown_audio, a => a.isPlaying);
+        GameHost.Execute("wait 5.5");
+        Assert.False(flow.warmup);
+        Assert.Matches("^0[89]:[0-9]{2}$", uim.timer.text);
+
+        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
+        ArcadeCarControl bot = Find<ArcadeCarAIRace>();
+        bot.points = 50;
+        GameHost.Execute("wait 1.5");
+        Assert.StartsWith("1. " + bot.gameName + " ", uim.scoreDetail.text);
+        Assert.Equal(4, uim.scoreDetail.text.Split('\n').Length);
+
+        PlayerData profile = player.playerData;
+        int races = profile.total_races;
+        player.points = 100;
+        GameHost.Execute("wait 1.5");
+        Assert.True(flow.done);
+        Assert.Equal("FINISH", uim.timer.text);
+        Assert.Equal(races + 1, profile.total_races);
+        Assert.Equal(1, profile.total_wins);
+        Assert.True(profile.total_points >= 100);
+        Assert.True(profile.exp >= 100);
+        GameHost.Execute("wait 1");
+        Assert.Empty(Object.FindObjectsOfType<ArcadeCarAIRace>());
+
+        GameHost.Execute("wait 30");
+        Assert.True(flow.warmup);
+        Assert.Equal("WARMUP", uim.timer.text);
+    }
+
+    [Fact]
+    public void RoundEndsWhenTheTimeRunsOut()
+    {
+        GameFlowManager flow = Started().gameFlowManager;
+        flow.round_limit = 0.5f;
+        GameHost.Execute("wait 1");
+        Assert.True(flow.done);
+        Assert.Equal(2, Find<UI_Manager>().state);
+    }
+
+    [Fact]
+    public void KeysDriveTheHudPauseCameraScoreTableSkillChecksAndScreenshots()
+    {
+        ArcadeCarHumanControl player = Started("GameData.ToggleScreenshot true");
+        UI_Manager uim = Find<UI_Manager>();
+        CameraCar cameraCar = Find<CameraCar>();
+        GameHost.Execute("press W");
+        GameHost.Execute("wait 1");
+        Assert.True(int.Parse(uim.speed.text.Split(' ')[0]) > 0);
+        Assert.EndsWith("/4", uim.score.text);
+        Assert.Equal("0", uim.kills.text);
+        Assert.Equal(1f, uim.health.value);
+        Assert.Equal(player.ac.gameObject, cameraCar.target);
+        Assert.True(Vector3.Distance(cameraCar.transform.position, player.ac.transform.position) < 10);
+        GameHost.Execute("release W");
+
+        GameHost.Execute("press Escape");
+        Assert.True(uim.PauseMenu.activeSelf);
+        GameHost.Execute("release Escape");
+        uim.PauseClose.onClick.Invoke();
+        Assert.False(uim.PauseMenu.activeSelf);
+        GameHost.Execute("press Tab");
+        Assert.True(uim.StatsTable.activeSelf);
+        GameHost.Execute("release Tab");
+        GameHost.Execute("press V");
+        GameHost.Execute("release V");
+        GameHost.Execute("press F");
+        GameHost.Execute("release F");
+        Assert.Equal(Cameras.Smooth, cameraCar.cameras);
+        Assert.False(cameraCar.follow_target);
+
+        SkillCheck sk = Find<SkillCheck>();
+        int points = player.points;
+        Until(() => sk.panel.activeSelf);
+        Until(() => !sk.panel.activeSelf);
+        Assert.InRange(player.fuel, 0f, 0.1f);
+        Until(() => sk.panel.activeSelf && sk.needle.value >= sk.zone.value - 0.02f);
+        GameHost.Execute("press Q");
+        GameHost.Execute("release Q");
+        Assert.False(sk.panel.activeSelf);
+        Assert.Equal(points + Points.miss_skillcheck + Points.great_skillcheck, player.points);
+        Assert.Equal(1, player.playerData.total_great);
+        Assert.Equal(1, player.playerData.total_miss);
+        Assert.True(player.fuel >= 3f);
+
+        player.carDamager.OnKill.Invoke(Find<ArcadeCarAIRace>());
+        Engine.Step();
+        Engine.Step();
+        Assert.True(cameraCar.photoMode.hud.activeSelf);
+        Assert.Single(Directory.GetFiles(Path.Combine(dataDir, "Screenshots")));
+    }
+
+    [Fact]
+    public void NamePlatesShowNameAndRankAndHideTheLocalPlayersOwn()
+    {
+        ArcadeCarHumanControl player = Started();
+        GameHost.Execute("wait 1");
+        NamePlate own = player.ac.GetComponent<NamePlate>();
+        Assert.False(own.canvas.gameObject.activeSelf);
+        Assert.Equal("<color=#e84118>" + player.gameName + "</color>", own.gameName.text);
+        ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
+        bot.ac.transform.position = player.ac.transform.position + Vector3.right * 20;
+        GameHost.Execute("wait 0.3");
+        NamePlate plate = bot.ac.GetComponent<NamePlate>();
+        Assert.True(plate.canvas.gameObject.activeSelf);
+        Assert.Equal(bot.gameName, plate.gameName.text);
+        Assert.Equal(bot.ranking.ToString(), plate.ranking.text);
+    }
+}
