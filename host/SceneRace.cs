@@ -65,6 +65,8 @@ public static partial class Scenes
         }
         track.material = new Material();
         track.scale = 10;
+        track.width = 16;
+        track.depth = 16;
 
         GameSetup gameSetup = ScriptableObject.CreateInstance<GameSetup>();
         gameSetup.free_cars = new List<GameObject>();
