@@ -9,11 +9,12 @@ public static partial class Scenes
 {
     static void BuildSceneA()
     {
-        Node("MasterManager").AddComponent<MasterManager>();
+        Transform master = Node("MasterManager").transform;
+        master.gameObject.AddComponent<MasterManager>();
         Node("EventSystem").AddComponent<EventSystem>();
         Transform canvas = Ui<Canvas>("Canvas", null).transform;
 
-        GameData gameData = Node("GameData").AddComponent<GameData>();
+        GameData gameData = Node("GameData", master).AddComponent<GameData>();
         gameData.masterMixer = new AudioMixer();
         Transform settings = Ui<RectTransform>("settings", canvas).gameObject.transform;
         settings.gameObject.SetActive(false);

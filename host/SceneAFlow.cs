@@ -1,5 +1,5 @@
-// SceneA's way to the race: the SceneTransitioner to Race, with the menu music it fades, the
-// LoadingScreen, and GameData kept under MasterManager so the race reads the menu's settings.
+// SceneA's way to the race: the SceneTransitioner to Race, with the menu music it fades, and the
+// LoadingScreen.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -9,7 +9,6 @@ public static partial class Scenes
 {
     static void BuildSceneAFlow(Transform canvas)
     {
-        GameObject.Find("GameData").transform.SetParent(GameObject.Find("MasterManager").transform, false);
         GameObject transitioner = Node("SceneTransitioner");
         AudioSource music = transitioner.AddComponent<AudioSource>();
         music.loop = true;

@@ -158,6 +158,7 @@ public class MenuManager : MonoBehaviour
             }
 
             success.SetActive(true);
+            masterManager.playerData.Save();
         }
 
         if (code.text == "HardPoly")
@@ -186,6 +187,7 @@ public class MenuManager : MonoBehaviour
             }
 
             success.SetActive(true);
+            masterManager.playerData.Save();
         }
 
         if (code.text == "HardPoly_2")
@@ -214,6 +216,7 @@ public class MenuManager : MonoBehaviour
             }
 
             success.SetActive(true);
+            masterManager.playerData.Save();
         }
 
         // The download runs as a coroutine, so the labels are refreshed after a fixed three-second

@@ -45,8 +45,9 @@ public class MenuTests : GameTest
     {
         GameHost.Boot();
         GameHost.Execute("MenuManager.SubmitCode " + code);
-        Assert.Equal(added, Data.items.Count);
         Assert.Equal(added > 0, Find<MenuManager>().success.activeSelf);
+        GameHost.Boot();
+        Assert.Equal(added, Data.items.Count);
         int shown = car < 0 ? 0 : car;
         Assert.Equal(new[] { shown }, Enumerable.Range(0, Scenes.car_count).Where(i => Find<ShopManager>().carCustomization[i].gameObject.activeSelf));
         Assert.Equal(shown, Data.equiped.car_id);
