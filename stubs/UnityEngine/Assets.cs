@@ -25,8 +25,6 @@ namespace UnityEngine
     {
         public Vector2 mainTextureOffset { get; set; }
 
-        public Texture mainTexture { get; set; }
-
         public Color color { get; set; } = Color.white;
     }
 

@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool playOnAwake { get; set; } = true;
-
         public bool isPlaying
         {
             get

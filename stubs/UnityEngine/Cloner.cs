@@ -77,7 +77,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in t.GetFields(Fields))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || typeof(Delegate).IsAssignableFrom(field.FieldType)
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(field.FieldType)
                         || !engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
                     {
                         continue;
@@ -140,7 +140,7 @@ namespace UnityEngine
                 result = copy;
                 return true;
             }
-            if (type.IsSerializable || type.Assembly == typeof(Object).Assembly && !(value is IEnumerable))
+            if (type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == typeof(Object).Assembly && !(value is IEnumerable))
             {
                 object copy = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
                 CopyFields(value, copy, map, depth + 1);

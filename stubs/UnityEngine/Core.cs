@@ -45,11 +45,6 @@ namespace UnityEngine
             return RuntimeHelpers.GetHashCode(this);
         }
 
-        public int GetInstanceID()
-        {
-            return RuntimeHelpers.GetHashCode(this);
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().Name + ")";
@@ -251,11 +246,6 @@ namespace UnityEngine
             return Engine.objects.Where(o => o.tag == tag && o.activeInHierarchy).ToArray();
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
         public static GameObject Find(string name)
         {
             return Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
@@ -333,11 +323,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && gameObjectValue.activeInHierarchy; }
-        }
-
         internal virtual bool NetworkReady
         {
             get { return true; }
@@ -376,11 +361,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return invokes.Any(i => i.method == methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy)
@@ -402,12 +382,5 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine coroutine in Engine.coroutines.Where(c => c.owner == this))
-            {
-                coroutine.done = true;
-            }
-        }
     }
 }

@@ -73,11 +73,6 @@ namespace UnityEngine
             get { return held.Count > 0; }
         }
 
-        public static bool anyKeyDown
-        {
-            get { return held.Any(GetKeyDown); }
-        }
-
         public static bool GetMouseButton(int button)
         {
             return held.Contains(KeyCode.Mouse0 + button);

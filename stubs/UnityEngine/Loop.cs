@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; internal set; }
     }
 
@@ -433,7 +432,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public RenderTexture targetTexture { get; set; }
 
-        public float fieldOfView { get; set; } = 60f;
     }
 
     public class Canvas : Behaviour

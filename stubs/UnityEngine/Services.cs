@@ -81,11 +81,6 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); }
-        }
-
         public static RuntimePlatform platform
         {
             get
@@ -148,11 +143,6 @@ namespace UnityEngine
         public static Resolution[] resolutions
         {
             get { return (Resolution[])Sizes.Clone(); }
-        }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)

@@ -43,17 +43,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteKey(string key)
-        {
-            lock (Gate)
-            {
-                if (Current().Remove(key))
-                {
-                    Write();
-                }
-            }
-        }
-
         public static void Save()
         {
             lock (Gate)
@@ -107,7 +96,6 @@ namespace UnityEngine
         private static int depth;
 
         [ThreadStatic]
-        private static object overwriteTarget;
 
         private static readonly JsonSerializerOptions Compact = CreateOptions(false);
         private static readonly JsonSerializerOptions Indented = CreateOptions(true);
@@ -133,29 +121,7 @@ namespace UnityEngine
             {
                 return default(T);
             }
-            overwriteTarget = null;
             return JsonSerializer.Deserialize<T>(json, Compact);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            }
-            if (string.IsNullOrEmpty(json))
-            {
-                return;
-            }
-            overwriteTarget = objectToOverwrite;
-            try
-            {
-                JsonSerializer.Deserialize(json, objectToOverwrite.GetType(), Compact);
-            }
-            finally
-            {
-                overwriteTarget = null;
-            }
         }
 
         private static JsonSerializerOptions CreateOptions(bool indented)
@@ -206,12 +172,6 @@ namespace UnityEngine
 
         private static object CreateInstance(Type type)
         {
-            object target = overwriteTarget;
-            if (target != null && target.GetType() == type)
-            {
-                overwriteTarget = null;
-                return target;
-            }
             if (typeof(Object).IsAssignableFrom(type))
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + "'.");

@@ -25,11 +25,6 @@ namespace UnityEngine
             get { return parentValue is null ? this : parentValue.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];

@@ -34,8 +34,6 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable { get; set; } = true;
-
         public virtual void Select()
         {
             EventSystem eventSystem = EventSystem.current;
@@ -136,15 +134,6 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                this.text = text;
-            }
-
             public string text { get; set; }
         }
 
@@ -162,20 +151,6 @@ namespace UnityEngine.UI
         {
             options.Clear();
             current = 0;
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string option in options)
-            {
-                this.options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
-        {
         }
     }
 
