@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The race camera: sits behind target and looks at it, or at the next track segment in follow
-/// when follow_target is off. Smooth eases into place; Simple hands over to a SimpleCamera on the
-/// same object.
+/// The race camera, starting in the last camera mode chosen: sits behind target and looks at it, or
+/// at the next track segment in follow when follow_target is off. Smooth eases into place; Simple
+/// hands over to a SimpleCamera on the same object.
 /// </summary>
 public class CameraCar : MonoBehaviour
 {
@@ -20,6 +20,11 @@ public class CameraCar : MonoBehaviour
     void Start()
     {
         simpleCamera = GetComponent<SimpleCamera>();
+        GameData gameData = FindObjectOfType<GameData>();
+        if (gameData != null)
+        {
+            cameras = (Cameras)gameData.gameSettings.last_camera;
+        }
     }
 
     void LateUpdate()

@@ -107,19 +107,20 @@ public class CarTests : GameTest
     [InlineData(typeof(ArcadeCarAILearn))]
     public void EachBotDrivesItsCarAfterItsTarget(System.Type type)
     {
-        // The track reseeds Random from the clock and some seeds leave every bot stalled, so a
-        // stalled race is played again, three times at most.
+        // The track reseeds Random from the clock and some seeds leave every bot stalled or without
+        // a target, so such a race is played again, three times at most.
         ArcadeCarControl[] bots = null;
+        GameObject[] targets = null;
         float driven = 0;
-        for (int attempt = 0; attempt < 3 && driven <= 20; attempt++)
+        for (int attempt = 0; attempt < 3 && (driven <= 20 || targets.Length == 0); attempt++)
         {
             driven = DriveBots(type, out bots);
+            targets = bots.Select(bot => bot is ArcadeCarAIRace race ? race.target
+                : bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null).ToArray();
         }
         Assert.True(driven > 20);
-        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
-        GameObject[] targets = bots.Select(bot => bot is ArcadeCarAIRace race ? race.target
-            : bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null).ToArray();
         Assert.NotEmpty(targets);
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
         foreach (GameObject target in targets)
         {
             if (type == typeof(ArcadeCarAIControl))

@@ -198,6 +198,12 @@ public class RaceTests : GameTest
         GameHost.Execute("release F");
         Assert.Equal(Cameras.Smooth, cameraCar.cameras);
         Assert.False(cameraCar.follow_target);
+        GameHost.Execute("press P");
+        GameHost.Execute("release P");
+        Assert.True(cameraCar.photoMode.active && uim.hide);
+        GameHost.Execute("press P");
+        GameHost.Execute("release P");
+        Assert.False(cameraCar.photoMode.active);
 
         SkillCheck sk = Find<SkillCheck>();
         int points = player.points;
