@@ -106,7 +106,9 @@ public static partial class Scenes
             boost.tag = "Boost";
             boost.transform.position = place;
             boost.AddComponent<BoxCollider>().isTrigger = true;
-            boost.AddComponent<PickUp>().fuel = 5;
+            PickUp pickUp = boost.AddComponent<PickUp>();
+            pickUp.fuel = 5;
+            pickUp.timer = 5;
         }
         BuildRaceExtras();
     }

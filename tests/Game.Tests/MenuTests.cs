@@ -16,7 +16,7 @@ public class MenuTests : GameTest
     {
         GameHost.Boot();
         GameHost.Execute("MenuManager.ChangeUserName Ada");
-        GameHost.Execute("MenuManager.ChangeHostAddr 10.0.0.5");
+        GameHost.Execute("MenuManager.ChangeHostAddr 127.0.0.5");
         GameHost.Execute("MenuManager.SetGameType 1");
         Assert.Equal(RandomRaceTrackV2.RaceType.mayhem, Find<MasterManager>().raceType);
         GameHost.Execute("MenuManager.JoinGame");
@@ -29,7 +29,7 @@ public class MenuTests : GameTest
         Assert.True(Engine.quitting);
 
         GameHost.Boot();
-        Assert.Equal(("Ada", "10.0.0.5"), (Find<MenuManager>().username.text, Find<MenuManager>().hostAddr.text));
+        Assert.Equal(("Ada", "127.0.0.5"), (Find<MenuManager>().username.text, Find<MenuManager>().hostAddr.text));
     }
 
     [Theory]

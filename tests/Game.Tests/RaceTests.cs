@@ -55,9 +55,9 @@ public class RaceTests : GameTest
         Assert.True(NetworkServer.active && NetworkClient.active);
         Assert.True(Find<ArcadeCarHumanControl>().hasAuthority);
 
-        Play("MenuManager.ChangeHostAddr 10.0.0.5", "MenuManager.JoinGame");
+        Play("MenuManager.ChangeHostAddr 127.0.0.5", "MenuManager.JoinGame");
         Assert.True(NetworkClient.active && !NetworkServer.active);
-        Assert.Equal("10.0.0.5", Find<NetworkManager>().networkAddress);
+        Assert.Equal("127.0.0.5", Find<NetworkManager>().networkAddress);
         Assert.Null(Find<ArcadeCarHumanControl>());
     }
 
@@ -67,7 +67,7 @@ public class RaceTests : GameTest
         GameHost.Boot();
         Assert.False(GameMaster.start_server);
         ServerListItem item = new GameObject("server").AddComponent<ServerListItem>();
-        item.host = "10.1.2.3";
+        item.host = "127.1.2.3";
         item.port = "7001";
         GameHost.Execute("ServerListItem.Connect");
         Assert.False(GameMaster.local_game);
@@ -75,7 +75,7 @@ public class RaceTests : GameTest
         GameHost.Execute("scene Race");
         GameHost.Execute("wait 1");
         Assert.True(NetworkClient.active && !NetworkServer.active);
-        Assert.Equal("10.1.2.3", Find<NetworkManager>().networkAddress);
+        Assert.Equal("127.1.2.3", Find<NetworkManager>().networkAddress);
         Assert.Equal(7001, Find<TelepathyTransport>().port);
 
         GameMaster.load_settings();
