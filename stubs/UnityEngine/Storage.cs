@@ -95,8 +95,6 @@ namespace UnityEngine
         [ThreadStatic]
         private static int depth;
 
-        [ThreadStatic]
-
         private static readonly JsonSerializerOptions Compact = CreateOptions(false);
         private static readonly JsonSerializerOptions Indented = CreateOptions(true);
 
