@@ -151,6 +151,8 @@ namespace UnityEngine
             pendingOperation = null;
             activeScene = "";
             quitting = false;
+            Time.time = 0;
+            Time.frameCount = 0;
             Input.Reset();
             Cursor.visible = true;
             Mirror.NetworkServer.active = false;

@@ -24,9 +24,9 @@ public class CarTests : GameTest
         }
         GameHost.Execute("wait 36");
         Assert.False(Find<GameFlowManager>().warmup);
-        if (player.ac == null)
+        while (player.ac == null)
         {
-            GameHost.Execute("wait 3");
+            GameHost.Execute("wait 1");
         }
         return player;
     }
@@ -171,7 +171,10 @@ public class CarTests : GameTest
         GameHost.Execute("wait 3");
         Assert.True(bot.ac != null);
 
-        bot.Networkpoints = Object.FindObjectsOfType<ArcadeCarControl>().Max(c => c.points) + 1;
+        // The bots keep ramming each other, so the leader is set one point short of the match's end,
+        // away from them.
+        Place(bot.ac, new Vector3(-1000, 0, 1000));
+        bot.Networkpoints = (int)Find<GameFlowManager>().points_limit - 1;
         GameHost.Execute("wait 1.1");
         Assert.True(bot.carDamager.first.activeSelf);
         Assert.False(player.carDamager.first.activeSelf);

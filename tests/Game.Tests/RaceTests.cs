@@ -45,7 +45,14 @@ public class RaceTests : GameTest
         Track();
         GameHost.Execute("wait 36");
         Assert.False(Find<GameFlowManager>().warmup);
-        return Find<ArcadeCarHumanControl>();
+        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
+        while (player.ac == null)
+        {
+            GameHost.Execute("wait 1");
+        }
+        // Off the track, the bots racing along it cannot ram the player's car.
+        player.ac.transform.position = new Vector3(1000, 0, 1000);
+        return player;
     }
 
     [Fact]
