@@ -14,6 +14,7 @@ public static partial class Scenes
         Transform canvas = Ui<Canvas>("Canvas", null).transform;
 
         UI_Manager uim = Node("UI_Manager").AddComponent<UI_Manager>();
+        uim.hud = canvas.gameObject;
         uim.server_name = Label("server_name", canvas);
         uim.timer = Label("timer", canvas);
         uim.warmup_exta = Node("warmup_exta", canvas);

@@ -421,16 +421,18 @@ public class ArcadeCarHumanControl : ArcadeCarControl
             {
                 cameraCar.target = ac.gameObject;
             }
+            saved = false;
             return;
         }
 
 
         //detect only one save
-        if (gameFlowManager.done)
+        if (gameFlowManager.ended)
         {
-            if (!saved)
+            if (!saved && playerData != null)
             {
                 saved = true;
+                playerData.Save();
             }
         }
 

@@ -87,7 +87,7 @@ public class GameFlowManager : NetworkBehaviour
         
     }
 
-    bool ended = false;
+    public bool ended = false;
     public void Reset()
     {
         Debug.Log("Race start");
@@ -236,6 +236,8 @@ public class GameFlowManager : NetworkBehaviour
     void RefreshPlayers()
     {
         players = new List<ArcadeCarControl>(FindObjectsOfType<ArcadeCarControl>());
+        players.Sort(new sort());
+        players.Reverse();
         if (players.Count > 0)
         {
             Application.targetFrameRate = 240;
@@ -415,6 +417,7 @@ public class GameFlowManager : NetworkBehaviour
         {
             Debug.Log("Race ended");
             ended = true;
+            RefreshPlayers();
             foreach(ArcadeCarControl ac in players)
             {
                 if (ac.playerData != null)

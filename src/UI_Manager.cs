@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The race HUD: server name, timer, warmup text, score table, pause menu, the local player's
-/// stats, and a short message for the driving mode.
+/// stats, and a short message for the driving mode. The HUD is hidden while hide is set.
 /// </summary>
 public class UI_Manager : MonoBehaviour
 {
@@ -19,6 +19,7 @@ public class UI_Manager : MonoBehaviour
     public Button PauseClose;
     public GameObject StatsTable;
     public bool hide;
+    public GameObject hud;
 
     public Text kills;
     public Text deaths;
@@ -32,6 +33,8 @@ public class UI_Manager : MonoBehaviour
     public Text mode_message;
 
     const float message_time = 3f;
+
+    bool hidden;
 
     // Modes 0 to 3 are named by their index; 4 is the hint shown while the car stands still.
     static readonly string[] messages = { "Normal", "Boost", "Overwrite", "Burn", "Hold W to accelerate" };
@@ -54,6 +57,15 @@ public class UI_Manager : MonoBehaviour
 
         CancelInvoke("HideMessage");
         Invoke("HideMessage", message_time);
+    }
+
+    void Update()
+    {
+        if (hide != hidden)
+        {
+            hidden = hide;
+            hud.SetActive(!hide);
+        }
     }
 
     void HideMessage()

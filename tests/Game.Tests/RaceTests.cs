@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using BayatGames.SaveGameFree;
 using Jaltevel;
 using Mirror;
 using UnityEngine;
@@ -130,6 +131,7 @@ public class RaceTests : GameTest
         Play("MenuManager.LocalGame");
         GameFlowManager flow = Find<GameFlowManager>();
         UI_Manager uim = Find<UI_Manager>();
+        Find<ArcadeCarHumanControl>().CancelInvoke("SpawnSkillCheck");
         Assert.Equal("WARMUP", uim.timer.text);
         Assert.Equal("Looking for players 1/4", uim.warmup_text.text);
         GameHost.Execute("wait 30.5");
@@ -153,26 +155,41 @@ public class RaceTests : GameTest
         GameHost.Execute("wait 1.5");
         Assert.True(flow.done);
         Assert.Equal("FINISH", uim.timer.text);
-        Assert.Equal(races + 1, profile.total_races);
-        Assert.Equal(1, profile.total_wins);
+        Assert.Equal((races + 1, 1, 1), (profile.total_races, profile.total_wins, profile.next_rewards));
         Assert.True(profile.total_points >= 100);
         Assert.True(profile.exp >= 100);
+        Assert.Equal((profile.total_races, profile.total_wins, profile.total_points, profile.next_rewards, profile.exp), Saved());
         GameHost.Execute("wait 1");
         Assert.Empty(Object.FindObjectsOfType<ArcadeCarAIRace>());
 
         GameHost.Execute("wait 30");
         Assert.True(flow.warmup);
         Assert.Equal("WARMUP", uim.timer.text);
+        GameHost.Execute("wait 36");
+        long total = profile.total_points;
+        foreach (ArcadeCarAIRace each in Object.FindObjectsOfType<ArcadeCarAIRace>())
+        {
+            each.points = 50;
+        }
+        player.points = 7;
+        System.Collections.Generic.List<ArcadeCarControl> ranked = flow.players;
+        Until(() => flow.players != ranked);
+        Engine.Step();
+        Assert.Equal("4/4", uim.score.text);
+        player.points = 60;
+        Until(() => flow.bestPlayer == player);
+        player.points = 7;
+        flow.round_limit = 0.01f;
+        GameHost.Execute("wait 0.1");
+        Assert.Equal(2, uim.state);
+        Assert.IsType<ArcadeCarAIRace>(flow.players[0]);
+        Assert.Equal((races + 2, 1, total + 7, 1, profile.exp), Saved());
     }
 
-    [Fact]
-    public void RoundEndsWhenTheTimeRunsOut()
+    static (int, int, long, int, int) Saved()
     {
-        GameFlowManager flow = Started().gameFlowManager;
-        flow.round_limit = 0.5f;
-        GameHost.Execute("wait 1");
-        Assert.True(flow.done);
-        Assert.Equal(2, Find<UI_Manager>().state);
+        PlayerData saved = SaveGame.Load<PlayerData>("PlayerData", null);
+        return (saved.total_races, saved.total_wins, saved.total_points, saved.next_rewards, saved.exp);
     }
 
     [Fact]
@@ -207,10 +224,10 @@ public class RaceTests : GameTest
         Assert.False(cameraCar.follow_target);
         GameHost.Execute("press P");
         GameHost.Execute("release P");
-        Assert.True(cameraCar.photoMode.active && uim.hide);
+        Assert.True(cameraCar.photoMode.active && uim.hide && !uim.hud.activeSelf);
         GameHost.Execute("press P");
         GameHost.Execute("release P");
-        Assert.False(cameraCar.photoMode.active);
+        Assert.False(cameraCar.photoMode.active || uim.hide || !uim.hud.activeSelf);
 
         SkillCheck sk = Find<SkillCheck>();
         int points = player.points;
