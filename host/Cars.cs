@@ -1,6 +1,6 @@
 // The car models, as the car prefabs hold them: a CarCustomization with blank placeholder parts
 // (8 front, 8 back, 8 middle, 24 base, 16 wheels), four wheel anchors and an effects object. Cars 0, 4
-// and 5 are original (the promo codes give them base-only presets); the last car is premium.
+// and 5 are original: base-only, with no front, back or middle parts. The last car is premium.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,9 +24,10 @@ public static partial class Scenes
         CarCustomization model = car.AddComponent<CarCustomization>();
         model.original = car_id == 0 || car_id == 4 || car_id == 5;
         model.premium = car_id == car_count - 1;
-        model.car_front = Parts("front", 8, car.transform);
-        model.car_back = Parts("back", 8, car.transform);
-        model.car_midle = Parts("middle", 8, car.transform);
+        int parts = model.original ? 0 : 8;
+        model.car_front = Parts("front", parts, car.transform);
+        model.car_back = Parts("back", parts, car.transform);
+        model.car_midle = Parts("middle", parts, car.transform);
         model.car_base = Parts("base", 24, car.transform);
         model.wheels = new List<GameObject>();
         foreach (GameObject wheel in Parts("wheel", 16, null))

@@ -1,5 +1,5 @@
-// The start: plays Unity's part. It registers the scenes, loads "Startup", runs the frame loop and
-// reads a player's clicks and keys as lines of text.
+// The start: plays Unity's part. It registers the scenes, loads the first scene ("Startup" unless
+// told another), runs the frame loop and reads a player's clicks and keys as lines of text.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -10,11 +10,11 @@ using UnityEngine.UI;
 
 public static class GameHost
 {
-    public static void Boot()
+    public static void Boot(string scene = "Startup")
     {
         Engine.Reset();
         Scenes.Register();
-        SceneManager.LoadScene("Startup");
+        SceneManager.LoadScene(scene);
         Engine.Run(1f);
     }
 
@@ -64,6 +64,10 @@ public static class GameHost
             else if (c is Toggle toggle)
             {
                 Console.WriteLine(c.name + ": " + toggle.isOn);
+            }
+            else if (c is Dropdown dropdown)
+            {
+                Console.WriteLine(c.name + ": " + dropdown.value + " " + dropdown.options.ElementAtOrDefault(dropdown.value)?.text);
             }
         }
     }

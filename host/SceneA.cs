@@ -19,8 +19,10 @@ public static partial class Scenes
         Transform settings = Ui<RectTransform>("settings", canvas).gameObject.transform;
         settings.gameObject.SetActive(false);
         gameData.settings = settings.gameObject;
-        gameData.resolution = Ui<Dropdown>("resolution", settings).gameObject;
-        gameData.quality = Ui<Dropdown>("quality", settings).gameObject;
+        Dropdown resolution = Ui<Dropdown>("resolution", settings);
+        Dropdown quality = Ui<Dropdown>("quality", settings);
+        gameData.resolution = resolution.gameObject;
+        gameData.quality = quality.gameObject;
         gameData.LogDebug = Node("LogDebug", canvas, false);
         gameData.FPSCounter = Node("FPSCounter", canvas, false);
         gameData.scaleValue = Label("scaleValue", settings);
@@ -33,6 +35,15 @@ public static partial class Scenes
         gameData.rearView = Ui<Toggle>("rearView", settings);
         gameData.radarView = Ui<Toggle>("radarView", settings);
         gameData.settings_close = Ui<Button>("settings_close", settings);
+        resolution.onValueChanged.AddListener(_ => gameData.ChangeResolution(resolution));
+        quality.onValueChanged.AddListener(_ => gameData.ChangeQuality(quality));
+        gameData.scale.onValueChanged.AddListener(_ => gameData.ScaleChange(gameData.scale));
+        gameData.volume.onValueChanged.AddListener(_ => gameData.ChangeVolume(gameData.volume));
+        gameData.fullscreen.onValueChanged.AddListener(_ => gameData.ToggleFullScreen(gameData.fullscreen));
+        gameData.debug.onValueChanged.AddListener(_ => gameData.ToggleDebug(gameData.debug));
+        gameData.rearView.onValueChanged.AddListener(_ => gameData.ToggleRear(gameData.rearView));
+        gameData.radarView.onValueChanged.AddListener(_ => gameData.ToggleRadar(gameData.radarView));
+        gameData.settings_close.onClick.AddListener(() => settings.gameObject.SetActive(false));
 
         PlayerControls controls = Ui<PlayerControls>("controls", settings);
         UI_Controls row = Node("control").AddComponent<UI_Controls>();

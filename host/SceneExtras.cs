@@ -17,10 +17,10 @@ public static partial class Scenes
     static void BuildRaceExtras()
     {
         Camera camera = Camera.main;
-        SimpleCamera simple = camera.gameObject.AddComponent<SimpleCamera>();
+        SimpleCamera simple = camera.transform.parent.gameObject.AddComponent<SimpleCamera>();
         simple.active = true;
         simple.offsetFreeCam = new Vector3(0, 6, -3);
-        Node("CameraShake", camera.transform).AddComponent<CameraShake>();
+        camera.gameObject.AddComponent<CameraShake>();
         View(camera, GameObject.Find("Canvas").transform);
         RandomShake drone = Node("Drone").AddComponent<RandomShake>();
         drone.velocidadMax = 0.05f;

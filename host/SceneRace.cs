@@ -1,5 +1,6 @@
-// The race scene, Race: network start, match flow, track generator, HUD, skill check, camera, the
-// player and bot prefabs, the car prefabs listed in a GameSetup, and Boost pickups.
+// The race scene, Race: network start, match flow, track generator, HUD, skill check, camera rig, the
+// player and bot prefabs (the bot's controller chosen by the start), the car prefabs listed in a
+// GameSetup, and Boost pickups.
 using System.Collections.Generic;
 using Mirror;
 using UnityEngine;
@@ -8,6 +9,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    public static System.Type bot_controller = typeof(ArcadeCarAIRace);
+
     static void BuildRace()
     {
         Node("EventSystem").AddComponent<EventSystem>();
@@ -40,12 +43,13 @@ public static partial class Scenes
         skillCheck.needle = Ui<Slider>("skillcheck_needle", skillCheck.panel.transform);
         skillCheck.zone = Ui<Slider>("skillcheck_zone", skillCheck.panel.transform);
 
-        GameObject cameraObject = Node("CameraCar");
+        GameObject rig = Node("CameraCar");
+        CameraCar cameraCar = rig.AddComponent<CameraCar>();
+        cameraCar.photoMode = rig.AddComponent<PhotoMode>();
+        cameraCar.photoMode.hud = canvas.gameObject;
+        GameObject cameraObject = Node("Camera", rig.transform);
         cameraObject.tag = "MainCamera";
         cameraObject.AddComponent<Camera>();
-        CameraCar cameraCar = cameraObject.AddComponent<CameraCar>();
-        cameraCar.photoMode = cameraObject.AddComponent<PhotoMode>();
-        cameraCar.photoMode.hud = canvas.gameObject;
 
         RandomRaceTrackV2 track = Node("RandomRaceTrack").AddComponent<RandomRaceTrackV2>();
         track.parts = new List<RoadPart>();
@@ -82,7 +86,11 @@ public static partial class Scenes
         human.fx_direction = Node("fx_direction", player.transform, false);
         human.gameSetup = gameSetup;
         GameObject bot = Node("Bot");
-        bot.AddComponent<ArcadeCarAIRace>().gameSetup = gameSetup;
+        if (bot_controller == typeof(ArcadeCarAILearn))
+        {
+            bot.AddComponent<ArcadeCarAIAgent>();
+        }
+        ((ArcadeCarControl)bot.AddComponent(bot_controller)).gameSetup = gameSetup;
 
         GameFlowManager flow = Node("GameFlowManager").AddComponent<GameFlowManager>();
         flow.uim = uim;

@@ -95,16 +95,22 @@ namespace Mirror
 
         public void StartServer()
         {
+            Debug.Log("Server listening on port " + Port());
             NetworkServer.active = true;
             Engine.RefreshAll();
         }
 
         public void StartClient()
         {
-            TelepathyTransport transport = GetComponent<TelepathyTransport>();
-            Debug.Log("Client connecting to " + networkAddress + ":" + (transport != null ? transport.port : 7777));
+            Debug.Log("Client connecting to " + networkAddress + ":" + Port());
             NetworkClient.active = true;
             Engine.RefreshAll();
+        }
+
+        int Port()
+        {
+            TelepathyTransport transport = GetComponent<TelepathyTransport>();
+            return transport != null ? transport.port : 7777;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's static services: Debug, Application, Screen, QualitySettings, SystemInfo, Cursor, RenderSettings and ScreenCapture (the engine is not available here).
+// Stand-in for UnityEngine's static services: Debug, Application, Screen, QualitySettings, SystemInfo, Cursor, RenderSettings and ScreenCapture (the engine is not available here). Screen and QualitySettings keep their values in PlayerPrefs from one run to the next, as Unity's player does.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -129,11 +129,24 @@ namespace UnityEngine
             new Resolution { width = 2560, height = 1440, refreshRate = 60 }
         };
 
-        public static int width { get; private set; } = 1920;
+        private const string WidthKey = "Screenmanager Resolution Width";
+        private const string HeightKey = "Screenmanager Resolution Height";
+        private const string ModeKey = "Screenmanager Fullscreen mode";
 
-        public static int height { get; private set; } = 1080;
+        public static int width
+        {
+            get { return Saved(WidthKey, 1920); }
+        }
 
-        public static bool fullScreen { get; set; } = true;
+        public static int height
+        {
+            get { return Saved(HeightKey, 1080); }
+        }
+
+        public static bool fullScreen
+        {
+            get { return Saved(ModeKey, 1) != 3; }
+        }
 
         public static float dpi
         {
@@ -147,16 +160,21 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
+            PlayerPrefs.SetString(WidthKey, width.ToString());
+            PlayerPrefs.SetString(HeightKey, height.ToString());
+            PlayerPrefs.SetString(ModeKey, fullscreen ? "1" : "3");
+        }
+
+        internal static int Saved(string key, int value)
+        {
+            return int.TryParse(PlayerPrefs.GetString(key), out int saved) ? saved : value;
         }
     }
 
     public static class QualitySettings
     {
         private static readonly string[] Names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        private static int level = 3;
+        private const string LevelKey = "UnityGraphicsQuality";
 
         public static string[] names
         {
@@ -165,12 +183,12 @@ namespace UnityEngine
 
         public static int GetQualityLevel()
         {
-            return level;
+            return Screen.Saved(LevelKey, 3);
         }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
-            level = Math.Clamp(index, 0, Names.Length - 1);
+            PlayerPrefs.SetString(LevelKey, Math.Clamp(index, 0, Names.Length - 1).ToString());
         }
     }
 

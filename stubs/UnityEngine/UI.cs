@@ -137,14 +137,30 @@ namespace UnityEngine.UI
             public string text { get; set; }
         }
 
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
         private int current;
 
         public List<OptionData> options { get; set; } = new List<OptionData>();
 
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
         public int value
         {
             get { return current; }
-            set { current = options.Count > 0 ? Math.Clamp(value, 0, options.Count - 1) : value; }
+            set
+            {
+                int clamped = options.Count > 0 ? Math.Clamp(value, 0, options.Count - 1) : value;
+                if (clamped == current)
+                {
+                    return;
+                }
+                current = clamped;
+                onValueChanged.Invoke(clamped);
+            }
         }
 
         public void ClearOptions()

@@ -6,22 +6,13 @@ public class CarTests : GameTest
 {
     static ArcadeCarHumanControl StartRace(System.Type bot = null)
     {
+        Scenes.bot_controller = bot ?? typeof(ArcadeCarAIRace);
         GameHost.Boot();
         GameHost.Execute("MenuManager.LocalGame");
         GameHost.Execute("SceneTransitioner.Transition");
         GameHost.Execute("wait 2");
         ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
         player.CancelInvoke("SpawnSkillCheck");
-        if (bot != null)
-        {
-            GameObject prefab = new GameObject("bot");
-            if (bot == typeof(ArcadeCarAILearn))
-            {
-                prefab.AddComponent<ArcadeCarAIAgent>();
-            }
-            ((ArcadeCarControl)prefab.AddComponent(bot)).gameSetup = player.gameSetup;
-            Find<GameFlowManager>().bot_prefab = Engine.Prefab(prefab);
-        }
         GameHost.Execute("wait 36");
         Assert.False(Find<GameFlowManager>().warmup);
         while (player.ac == null)

@@ -58,12 +58,12 @@ public class FlowTests : GameTest
         QualitySettings.SetQualityLevel(5, true);
         Transform drone = GameObject.Find("Drone").transform;
         Vector3 start = drone.position;
-        CameraShake shake = Find<CameraShake>();
-        shake.shakeDuration = 0.5f;
+        Transform rig = Find<CameraCar>().transform;
+        Camera.main.GetComponent<CameraShake>().shakeDuration = 0.5f;
         GameHost.Execute("wait 0.2");
-        Assert.NotEqual(Vector3.zero, shake.transform.localPosition);
+        Assert.NotEqual(rig.position, Camera.main.transform.position);
         GameHost.Execute("wait 1.8");
-        Assert.Equal(Vector3.zero, shake.transform.localPosition);
+        Assert.Equal(rig.position, Camera.main.transform.position);
         Assert.NotEqual(start, drone.position);
         Assert.InRange(GameObject.Find("MovingBlock").transform.position.y, -1.2f, -0.6f);
         Assert.InRange(GameObject.Find("Windmill").transform.eulerAngles.y, 55f, 61f);

@@ -26,6 +26,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        Scenes.bot_controller = typeof(ArcadeCarAIRace);
         Directory.Delete(dataDir, true);
     }
 }

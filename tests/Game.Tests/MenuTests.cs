@@ -57,36 +57,37 @@ public class MenuTests : GameTest
     public void SettingsAreAppliedSavedAndShownOnTheNextStart()
     {
         GameHost.Boot();
+        GameHost.Execute("MenuManager.Settings");
         GameData data = Find<GameData>();
-        GameHost.Execute("GameData.ChangeVolume 0.5");
+        data.volume.value = 0.5f;
         Assert.True(data.masterMixer.GetFloat("MasterVolume", out float volume));
         Assert.Equal(Mathf.Log(0.5f) * 20, volume, 3);
-        GameHost.Execute("GameData.ChangeResolution 1");
-        Assert.Equal(1280, Screen.width);
-        GameHost.Execute("GameData.ChangeQuality 2");
-        Assert.Equal(2, QualitySettings.GetQualityLevel());
-        GameHost.Execute("GameData.ToggleFullScreen true");
-        Assert.True(Screen.fullScreen);
-        GameHost.Execute("GameData.ToggleDebug true");
+        data.resolution.GetComponent<Dropdown>().value = 1;
+        data.quality.GetComponent<Dropdown>().value = 5;
+        data.fullscreen.isOn = true;
+        Assert.Equal((1280, 720, true, 5), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
+        data.debug.isOn = true;
         Assert.True(data.FPSCounter.activeSelf && data.LogDebug.activeSelf);
-        GameHost.Execute("GameData.ToggleRear false");
-        GameHost.Execute("GameData.ToggleRadar false");
+        data.rearView.isOn = false;
+        data.radarView.isOn = false;
         GameHost.Execute("GameData.ToggleScreenshot true");
-        GameHost.Execute("GameData.ScaleChange 3");
+        data.scale.value = 3;
         Assert.Equal("75", data.scaleValue.text);
+        GameHost.Execute("press Mouse0");
+        GameHost.Execute("release Mouse0");
+        Assert.False(data.settings.activeSelf);
 
         GameHost.Boot();
         data = Find<GameData>();
-        Assert.Equal(0.5f, data.volume.value);
-        Assert.Equal(3, data.scale.value);
+        Assert.Equal((0.5f, 3f), (data.volume.value, data.scale.value));
         Assert.True(data.fullscreen.isOn && data.debug.isOn && data.gameSettings.screenshot);
+        Assert.True(data.FPSCounter.activeSelf && data.LogDebug.activeSelf);
         Assert.False(data.rearView.isOn || data.radarView.isOn);
-        Assert.Equal(2, data.quality.GetComponent<Dropdown>().value);
-        Assert.Equal(1, data.resolution.GetComponent<Dropdown>().value);
+        Assert.Equal((1, 5), (data.resolution.GetComponent<Dropdown>().value, data.quality.GetComponent<Dropdown>().value));
         Screen.SetResolution(800, 600, false);
-        QualitySettings.SetQualityLevel(5, true);
+        QualitySettings.SetQualityLevel(0, true);
         GameHost.Execute("GameData.SetSettings");
-        Assert.Equal((1280, 720, true, 2), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
+        Assert.Equal((1280, 720, true, 5), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.GetQualityLevel()));
     }
 
     static Item[] ShopItems()
@@ -184,10 +185,22 @@ public class MenuTests : GameTest
     public void CarPartsAndColoursAreSetSavedRestoredHiddenAndShown()
     {
         GameHost.Boot();
-        GameHost.Execute("MenuManager.SubmitCode thunder");
+        GameHost.Execute("MenuManager.SubmitCode glider");
+        GameHost.Boot();
         CarCustomization car = Find<CarCustomization>();
-        Assert.Equal(4, Find<ShopManager>().carCustomization.IndexOf(car));
-        Assert.True(car.car_base[21].activeSelf);
+        Assert.Equal(5, Find<ShopManager>().carCustomization.IndexOf(car));
+        Assert.Empty(car.car_front.Concat(car.car_back).Concat(car.car_midle));
+        car.Hide();
+        Assert.False(car.car_base[10].activeSelf || car.effects.activeSelf);
+        car.Show();
+        Assert.True(car.car_base[10].activeSelf && car.effects.activeSelf);
+
+        GameHost.Execute("MenuManager.SubmitCode partpack");
+        GameHost.Execute("GarageManager.Refresh");
+        GameHost.Execute("GarageManager.Next");
+        Find<GarageManager>().item_holder[13].item_holder.GetComponentInChildren<Item>().Equip();
+        car = Find<CarCustomization>();
+        Assert.Equal(13, Find<ShopManager>().carCustomization.IndexOf(car));
         car.SetPart(1, 2, 3, 4, 5);
         car.SavePart();
         car.SetPart(6, 6, 6, 6, 6);

@@ -70,30 +70,27 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void WithoutMenuSettingsTheRaceJoinsTheListedServerOrServesFromSettings()
+    public void TheServerRowPicksAServerToJoinAndARaceStartedFirstStartsFromSettings()
     {
         GameHost.Boot();
-        Assert.False(GameMaster.start_server);
-        ServerListItem item = new GameObject("server").AddComponent<ServerListItem>();
-        item.host = "127.1.2.3";
-        item.port = "7001";
+        ServerListItem row = Find<ServerListItem>();
+        Assert.Equal(("Custom game", "4", "localhost", "7777"), (row.sever_name.text, row.max_players.text, row.host, row.port));
+        GameMaster.server["host"] = "127.1.2.3";
         GameHost.Execute("ServerListItem.Connect");
-        Assert.False(GameMaster.local_game);
-        Engine.Reset();
-        GameHost.Execute("scene Race");
+        Assert.Equal("localhost", (string)GameMaster.server["host"]);
+        GameHost.Execute("SceneTransitioner.Transition");
         GameHost.Execute("wait 1");
         Assert.True(NetworkClient.active && !NetworkServer.active);
-        Assert.Equal("127.1.2.3", Find<NetworkManager>().networkAddress);
-        Assert.Equal(7001, Find<TelepathyTransport>().port);
+
+        GameHost.Boot("Race");
+        Assert.True(NetworkClient.active && !NetworkServer.active);
+        Assert.Equal(("localhost", 7777, "Custom game"), (Find<NetworkManager>().networkAddress, Find<TelepathyTransport>().port, Find<UI_Manager>().server_name.text));
 
         GameMaster.load_settings();
         GameMaster.start_server = true;
-        Engine.Reset();
-        GameHost.Execute("scene Race");
-        GameHost.Execute("wait 1");
+        GameHost.Boot("Race");
         GameMaster.load_settings();
         Assert.True(NetworkServer.active && !NetworkClient.active);
-        Assert.Equal(7777, Find<TelepathyTransport>().port);
         Assert.Null(Find<ArcadeCarHumanControl>());
     }
 
