@@ -1,6 +1,6 @@
-// The race scene, Race: network start, match flow, track generator, HUD, skill check, camera rig, the
-// player and bot prefabs (the bot's controller chosen by the start), the car prefabs listed in a
-// GameSetup, and Boost pickups.
+// The race scene, Race: network start, match flow, track generator with its road tiles, HUD, skill
+// check, camera rig, the player and bot prefabs (the bot's controller chosen by the start), the car
+// prefabs listed in a GameSetup, and Boost pickups.
 using System.Collections.Generic;
 using Mirror;
 using UnityEngine;
@@ -130,6 +130,15 @@ public static partial class Scenes
         area.isTrigger = true;
         area.size = new Vector3(5, 15, 5);
         tile.AddComponent<Segment>();
+        // The road: a flat slab 10 wide whose top is the tile's level, or a ramp rising 5 along the
+        // tile's forward axis to the next level.
+        bool ramp = name.StartsWith("ramp");
+        Transform road = Node("road", tile.transform).transform;
+        road.localPosition = new Vector3(0, ramp ? 2.5f : 0, 0);
+        road.localRotation = Quaternion.Euler(ramp ? -26.565f : 0, 0, 0);
+        BoxCollider surface = road.gameObject.AddComponent<BoxCollider>();
+        surface.center = new Vector3(0, -0.25f, 0);
+        surface.size = new Vector3(10, 0.5f, ramp ? 11.18f : 10);
         return Engine.Prefab(tile);
     }
 
@@ -140,8 +149,12 @@ public static partial class Scenes
         car.tag = "Player";
         car.AddComponent<Rigidbody>();
         BoxCollider body = car.AddComponent<BoxCollider>();
-        body.isTrigger = true;
+        body.center = new Vector3(0, 0.75f, 0);
         body.size = new Vector3(2, 1, 4);
+        BoxCollider reach = car.AddComponent<BoxCollider>();
+        reach.isTrigger = true;
+        reach.center = body.center;
+        reach.size = new Vector3(2.5f, 1.4f, 4.5f);
         ArcadeCar arcadeCar = car.AddComponent<ArcadeCar>();
         for (int i = 0; i < 4; i += 2)
         {

@@ -342,13 +342,13 @@ public class ArcadeCarAIRace : ArcadeCarControl {
                         track_intex = i - 1;
                     }
 
-                    // Wraps one step past either end: Count becomes 0, and -1 becomes the last
-                    // index.
+                    // Wraps past either end: Count or more becomes 0, and an index below 0 becomes
+                    // the last index.
                     if (track_intex > randomRaceTrack.path.Count - 1)
                     {
                         track_intex = 0;
                     }
-                    if (track_intex == -1)
+                    if (track_intex < 0)
                     {
                         track_intex = randomRaceTrack.path.Count - 1;
                     }
@@ -425,7 +425,7 @@ public class ArcadeCarAIRace : ArcadeCarControl {
                     if (track_intex > randomRaceTrack.path.Count - 1) {
                         track_intex = 0;
                     }
-                    if(track_intex == -1)
+                    if(track_intex < 0)
                     {
                         track_intex = randomRaceTrack.path.Count-1;
                     }

@@ -231,6 +231,8 @@ public class ArcadeCarControl : NetworkBehaviour
             return;
         }
 
+        Detect();
+
         // Boost runs in modes 1 and 3 while there is fuel; the tank refills while neither boosting
         // nor jumping, and mode 3 burns no fuel.
         ac.boost = (mode == 1 || mode == 3) && fuel > 0.1f;
@@ -241,6 +243,25 @@ public class ArcadeCarControl : NetworkBehaviour
         else if (!ac.boost && !ac.jump && fuel < fuelMax)
         {
             Networkfuel = Mathf.Min(fuelMax, fuel + Time.deltaTime / fuel_regen_modif);
+        }
+    }
+
+    // Distances from the car to the nearest other car or solid obstacle ahead, to the right, behind
+    // and to the left; the road and the car itself are not obstacles.
+    void Detect()
+    {
+        Vector3 from = ac.transform.position + ac.transform.up * 0.5f;
+        Vector3[] ways = { ac.transform.forward, ac.transform.right, -ac.transform.forward, -ac.transform.right };
+        for (int i = 0; i < ways.Length; i++)
+        {
+            detection[i] = 100f;
+            foreach (RaycastHit hit in Physics.RaycastAll(from, ways[i], 100f))
+            {
+                if (hit.distance < detection[i] && !hit.transform.IsChildOf(ac.transform) && (randomRaceTrack == null || !hit.transform.IsChildOf(randomRaceTrack.transform)))
+                {
+                    detection[i] = hit.distance;
+                }
+            }
         }
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for the ArcadeCar car-physics asset (not available here): plain kinematics moving the transform from the inputs each fixed step, no gravity.
+// Stand-in for the ArcadeCar car-physics asset (not available here): plain kinematics moving the transform from the inputs each
+// fixed step, keeping the car on the solid road under it (up and down ramps, turned to the surface), falling where there is none.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,9 +37,10 @@ public class ArcadeCar : MonoBehaviour
     const float AirTurnRate = 60f;
     const float JumpSpeed = 6f;
     const float FallSpeed = 10f;
+    const float StepHeight = 6f;
+    const float SnapDepth = 1.5f;
 
     float forwardSpeed;
-    float groundHeight;
     bool airborne;
 
     public float GetSpeed()
@@ -53,10 +55,6 @@ public class ArcadeCar : MonoBehaviour
         if (body != null)
         {
             forwardSpeed = Vector3.Dot(body.velocity, MoveDirection());
-        }
-        if (!airborne)
-        {
-            groundHeight = transform.position.y;
         }
         if (reset)
         {
@@ -100,19 +98,26 @@ public class ArcadeCar : MonoBehaviour
             verticalSpeed = -FallSpeed;
         }
 
-        Vector3 direction = MoveDirection();
-        Vector3 velocity = direction * forwardSpeed + Vector3.up * verticalSpeed;
+        Vector3 velocity = MoveDirection() * forwardSpeed + Vector3.up * verticalSpeed;
         Vector3 position = transform.position + velocity * dt;
-        if (airborne && !jump && !fly && position.y <= groundHeight)
+        if (fly && !jump)
         {
-            position = new Vector3(position.x, groundHeight, position.z);
-            velocity = direction * forwardSpeed;
             airborne = false;
-            Upright();
         }
-        else if (fly && !jump)
+        else if (!jump)
         {
-            airborne = false;
+            RaycastHit ground = Ground(position);
+            if (ground.collider != null && ground.point.y >= position.y - (airborne ? 0f : SnapDepth))
+            {
+                position = new Vector3(position.x, ground.point.y, position.z);
+                airborne = false;
+                Align(ground.normal);
+                velocity = transform.forward * forwardSpeed;
+            }
+            else
+            {
+                airborne = true;
+            }
         }
         transform.position = position;
         if (body != null)
@@ -128,10 +133,33 @@ public class ArcadeCar : MonoBehaviour
         transform.rotation = Quaternion.Euler(0f, yaw, 0f);
     }
 
+    RaycastHit Ground(Vector3 position)
+    {
+        RaycastHit ground = new RaycastHit();
+        foreach (RaycastHit hit in Physics.RaycastAll(position + Vector3.up * StepHeight, Vector3.down, StepHeight + SnapDepth))
+        {
+            if (hit.collider.attachedRigidbody == null && (ground.collider == null || hit.distance < ground.distance))
+            {
+                ground = hit;
+            }
+        }
+        return ground;
+    }
+
+    void Align(Vector3 normal)
+    {
+        Vector3 heading = transform.forward;
+        Vector3 along = heading - normal * Vector3.Dot(heading, normal);
+        if (along.magnitude > 0.0001f)
+        {
+            transform.rotation = Quaternion.LookRotation(along, normal);
+        }
+    }
+
     Vector3 MoveDirection()
     {
         Vector3 forward = transform.forward;
-        if (fly)
+        if (fly || !airborne)
         {
             return forward;
         }

@@ -1,6 +1,7 @@
-// Stand-in for Unity's physics (the engine is not available here): box colliders with axis-aligned
-// bounds, a Rigidbody that holds velocities, and trigger and collision messages sent each fixed step
-// for overlapping bounds when one side has a Rigidbody.
+// Stand-in for Unity's physics (the engine is not available here): box colliders that turn with their
+// transform, a Rigidbody that holds velocities, trigger and collision messages sent each fixed step for
+// overlapping bounds when one side has a Rigidbody, solid colliders of two Rigidbodies pushed apart
+// sideways, and rays against solid colliders.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,10 +33,50 @@ namespace UnityEngine
         internal void Bounds(out Vector3 min, out Vector3 max)
         {
             Vector3 middle = transform.TransformPoint(center);
-            Vector3 scale = transform.lossyScale;
-            Vector3 half = new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)) / 2f;
-            min = middle - half;
-            max = middle + half;
+            Quaternion turn = transform.rotation;
+            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2f;
+            Vector3 x = turn * new Vector3(half.x, 0, 0);
+            Vector3 y = turn * new Vector3(0, half.y, 0);
+            Vector3 z = turn * new Vector3(0, 0, half.z);
+            Vector3 reach = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            min = middle - reach;
+            max = middle + reach;
+        }
+
+        internal bool Ray(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            Quaternion turn = transform.rotation;
+            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2f;
+            Vector3 from = Quaternion.Inverse(turn) * (origin - transform.TransformPoint(center));
+            Vector3 way = Quaternion.Inverse(turn) * direction;
+            float[] start = { from.x, from.y, from.z };
+            float[] step = { way.x, way.y, way.z };
+            float[] reach = { Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z) };
+            float near = float.NegativeInfinity;
+            float far = float.PositiveInfinity;
+            int face = 0;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                if (step[axis] == 0)
+                {
+                    if (Mathf.Abs(start[axis]) > reach[axis])
+                    {
+                        near = float.PositiveInfinity;
+                    }
+                    continue;
+                }
+                float enter = (-Mathf.Sign(step[axis]) * reach[axis] - start[axis]) / step[axis];
+                if (enter > near)
+                {
+                    near = enter;
+                    face = axis;
+                }
+                far = Mathf.Min(far, (Mathf.Sign(step[axis]) * reach[axis] - start[axis]) / step[axis]);
+            }
+            distance = near;
+            Vector3 side = face == 0 ? Vector3.right : face == 1 ? Vector3.up : Vector3.forward;
+            normal = turn * (side * -Mathf.Sign(step[face]));
+            return near >= 0 && near <= far;
         }
     }
 
@@ -56,27 +97,58 @@ namespace UnityEngine
         public Transform transform { get { return collider.transform; } }
     }
 
+    public struct RaycastHit
+    {
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+        public float distance { get; internal set; }
+        public Collider collider { get; internal set; }
+        public Transform transform { get { return collider.transform; } }
+    }
+
     public static class Physics
     {
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        static List<Collider> colliders = new List<Collider>();
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
+        {
+            direction = direction.normalized;
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Collider c in colliders)
+            {
+                if (!c.isTrigger && !c.destroyed && c.Ray(origin, direction, out float distance, out Vector3 normal) && distance <= maxDistance)
+                {
+                    hits.Add(new RaycastHit { point = origin + direction * distance, normal = normal, distance = distance, collider = c });
+                }
+            }
+            return hits.ToArray();
+        }
 
         internal static void Step()
         {
-            List<Collider> colliders = Engine.objects.Where(o => o.activeInHierarchy)
+            colliders = Engine.objects.Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed).ToList();
             Dictionary<Collider, Rigidbody> bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            Separate(colliders.Where(c => bodies[c] != null && !c.isTrigger).ToList(), bodies);
+            Dictionary<Collider, (Vector3 min, Vector3 max)> bounds = new Dictionary<Collider, (Vector3, Vector3)>();
+            foreach (Collider c in colliders)
+            {
+                c.Bounds(out Vector3 min, out Vector3 max);
+                bounds[c] = (min, max);
+            }
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             foreach (Collider a in colliders.Where(c => bodies[c] != null))
             {
                 Rigidbody body = bodies[a];
-                a.Bounds(out Vector3 aMin, out Vector3 aMax);
+                (Vector3 aMin, Vector3 aMax) = bounds[a];
                 foreach (Collider b in colliders)
                 {
                     if (b == a || bodies[b] == body || now.Contains((b, a)))
                     {
                         continue;
                     }
-                    b.Bounds(out Vector3 bMin, out Vector3 bMax);
+                    (Vector3 bMin, Vector3 bMax) = bounds[b];
                     if (aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z)
                     {
                         now.Add((a, b));
@@ -103,6 +175,29 @@ namespace UnityEngine
                 }
             }
             touching = now;
+        }
+
+        static void Separate(List<Collider> solid, Dictionary<Collider, Rigidbody> bodies)
+        {
+            for (int i = 0; i < solid.Count; i++)
+            {
+                for (int j = i + 1; j < solid.Count; j++)
+                {
+                    Collider a = solid[i];
+                    Collider b = solid[j];
+                    a.Bounds(out Vector3 aMin, out Vector3 aMax);
+                    b.Bounds(out Vector3 bMin, out Vector3 bMax);
+                    float x = Mathf.Min(aMax.x - bMin.x, bMax.x - aMin.x);
+                    float z = Mathf.Min(aMax.z - bMin.z, bMax.z - aMin.z);
+                    if (bodies[a] == bodies[b] || x <= 0 || z <= 0 || aMin.y > bMax.y || aMax.y < bMin.y)
+                    {
+                        continue;
+                    }
+                    Vector3 push = x < z ? new Vector3(aMin.x + aMax.x < bMin.x + bMax.x ? -x : x, 0, 0) : new Vector3(0, 0, aMin.z + aMax.z < bMin.z + bMax.z ? -z : z);
+                    bodies[a].transform.position += push / 2f;
+                    bodies[b].transform.position -= push / 2f;
+                }
+            }
         }
 
         static void Notify(Collider a, Collider b, string message)

@@ -30,6 +30,18 @@ namespace UnityEngine
             return children[index];
         }
 
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; !(t is null); t = t.parentValue)
+            {
+                if (t == parent)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(children).GetEnumerator();

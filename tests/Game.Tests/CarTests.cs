@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,18 +24,14 @@ public class CarTests : GameTest
         return player;
     }
 
-    static void Place(ArcadeCar car, Vector3 at)
-    {
-        car.transform.position = at;
-        car.transform.rotation = Quaternion.identity;
-    }
-
     [Fact]
     public void KeysDriveThePlayersCarWithModesFuelAndJump()
     {
         ArcadeCarHumanControl player = StartRace();
         Place(player.ac, new Vector3(1000, 0, 1000));
         player.Networkfuel = player.fuelMax;
+        // A Boost pickup on the segment where the car spawned burns for 5 s.
+        Until(() => !player.burn);
 
         GameHost.Execute("press W");
         GameHost.Execute("wait 3");
@@ -65,53 +63,108 @@ public class CarTests : GameTest
         Assert.True(player.fuel > fuel - 1f);
     }
 
-    static float DriveBots(System.Type type, out ArcadeCarControl[] bots)
+    // A loop of 12 cells that climbs a level on one side by a ramp and comes down by another on the
+    // other side, as the server sends a track to its clients.
+    const string Loop = "{\"segments\" : [[4,1,4],[6,1,4],[8,2,4],[10,2,4],[12,2,4],[12,2,6],[12,2,8],[10,2,8],[8,1,8],[6,1,8],[4,1,8],[4,1,6]],\"overwrite\" : [],\"cross_id\" : -1,\"split_id\" : -1}";
+
+    [Fact]
+    public void ThePlayersCarClimbsARampOfTheTrackWhichIsNoObstacle()
     {
-        StartRace(type);
-        bots = Object.FindObjectsOfType<ArcadeCarControl>().Where(b => b.GetType() == type).ToArray();
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.LocalGame");
+        GameHost.Execute("SceneTransitioner.Transition");
+        GameHost.Execute("wait 2");
+        Find<GameFlowManager>().max_bots = 0;
+        GameHost.Execute("wait 36");
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        typeof(RandomRaceTrackV2).GetMethod("LoadTrackFromString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(track, new object[] { Loop });
+        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
+        Until(() => player.ac != null);
+        player.ac.transform.position = track.path[0].gameObject.transform.position;
+        player.ac.transform.rotation = Quaternion.Euler(0, 90, 0);
+        GameHost.Execute("wait 0.5");
+        Assert.Equal(new[] { 100f, 100f, 100f, 100f }, player.detection);
+
+        GameHost.Execute("press W");
+        Until(() => player.ac.transform.position.x >= 80);
+        Assert.Equal(20f, player.ac.transform.position.y, 2);
+        Assert.Equal(40f, player.ac.transform.position.z, 2);
+    }
+
+    [Fact]
+    public void CarBodiesArePushedApartAndEachCarSensesTheCarsAroundIt()
+    {
+        ArcadeCarHumanControl player = StartRace();
+        Place(player.ac, new Vector3(1000, 0, 1000));
+        ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
+        Place(bot.ac, new Vector3(1001, 0, 1000));
+        Engine.Step();
+        Assert.True(bot.ac.transform.position.x - player.ac.transform.position.x >= 1.99f);
+
+        Place(bot.ac, new Vector3(1000, 0, 990));
+        Engine.Step();
+        Assert.Equal(new[] { 100f, 100f, 8f, 100f }, player.detection.Select(d => (float)System.Math.Round(d, 1)));
+        Assert.Equal(8f, bot.detection[0], 1);
+    }
+
+    [Fact]
+    public void TheRacingBotsFollowTheTrackOverItsLevels()
+    {
+        StartRace();
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        ArcadeCarAIRace[] bots = Object.FindObjectsOfType<ArcadeCarAIRace>();
+        Assert.Equal(3, bots.Length);
+        HashSet<GameObject>[] entered = bots.Select(b => new HashSet<GameObject>()).ToArray();
+        for (int step = 0; step < 5000; step++)
+        {
+            Engine.Step();
+            for (int i = 0; i < bots.Length; i++)
+            {
+                entered[i].Add(bots[i].force_spawn);
+            }
+        }
+        int levels = track.path.Select(s => s.y).Distinct().Count();
+        foreach (HashSet<GameObject> segments in entered)
+        {
+            RandomRaceTrackV2.MapSegment[] on = track.path.Where(s => segments.Contains(s.gameObject)).ToArray();
+            Assert.True(on.Length >= System.Math.Min(10, track.path.Count));
+            Assert.True(levels == 1 || on.Select(s => s.y).Distinct().Count() > 1);
+        }
+    }
+
+    [Theory]
+    [InlineData(typeof(ArcadeCarAIControl))]
+    [InlineData(typeof(ArcadeCarAILearn))]
+    public void TheChasingAndTheLearningBotDriveAfterTheirTargets(System.Type type)
+    {
+        ArcadeCarHumanControl player = StartRace(type);
+        ArcadeCarControl[] bots = Object.FindObjectsOfType<ArcadeCarControl>().Where(b => b.GetType() == type).ToArray();
         Assert.Equal(3, bots.Length);
         if (type == typeof(ArcadeCarAIControl))
         {
-            GameHost.Execute("wait 3");
-            foreach (ArcadeCarControl car in Object.FindObjectsOfType<ArcadeCarControl>())
+            // The chasing bot takes a target at its own height: the cars meet on one parking place.
+            Until(() => bots.All(b => b.ac != null));
+            Place(player.ac, new Vector3(1000, 0, 1000));
+            for (int i = 0; i < 3; i++)
             {
-                Vector3 at = car.ac.transform.position;
-                car.ac.transform.position = new Vector3(at.x, 0, at.z);
+                Place(bots[i].ac, new Vector3(1000 + 30 * i - 30, 0, 1030 + 20 * i));
             }
         }
         float driven = 0;
         for (int step = 0; step < 10; step++)
         {
-            Vector3[] at = bots.Select(b => b.ac.transform.position).ToArray();
+            ArcadeCar[] cars = bots.Select(b => b.ac).ToArray();
+            Vector3[] at = cars.Select(c => c == null ? Vector3.zero : c.transform.position).ToArray();
             GameHost.Execute("wait 0.5");
             for (int i = 0; i < 3; i++)
             {
-                driven += bots[i].ac == null ? 0 : Vector3.Distance(at[i], bots[i].ac.transform.position);
+                driven += cars[i] == null || bots[i].ac != cars[i] ? 0 : Vector3.Distance(at[i], cars[i].transform.position);
             }
         }
-        return driven;
-    }
-
-    [Theory]
-    [InlineData(typeof(ArcadeCarAIRace))]
-    [InlineData(typeof(ArcadeCarAIControl))]
-    [InlineData(typeof(ArcadeCarAILearn))]
-    public void EachBotDrivesItsCarAfterItsTarget(System.Type type)
-    {
-        // The track reseeds Random from the clock and some seeds leave every bot stalled or without
-        // a target, so such a race is played again, three times at most.
-        ArcadeCarControl[] bots = null;
-        GameObject[] targets = null;
-        float driven = 0;
-        for (int attempt = 0; attempt < 3 && (driven <= 20 || targets.Length == 0); attempt++)
-        {
-            driven = DriveBots(type, out bots);
-            targets = bots.Select(bot => bot is ArcadeCarAIRace race ? race.target
-                : bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null).ToArray();
-        }
         Assert.True(driven > 20);
-        Assert.NotEmpty(targets);
         RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        GameObject[] targets = bots.Select(bot => bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null).ToArray();
+        Assert.NotEmpty(targets);
         foreach (GameObject target in targets)
         {
             if (type == typeof(ArcadeCarAIControl))
@@ -155,7 +208,7 @@ public class CarTests : GameTest
         Assert.Equal("Boost", bot.target.tag);
 
         deaths = bot.deaths;
-        Place(bot.ac, new Vector3(0, -101, 0));
+        bot.ac.transform.position = new Vector3(0, -101, 0);
         GameHost.Execute("wait 0.1");
         Assert.Equal(deaths + 1, bot.deaths);
         Assert.True(bot.ac == null);

@@ -79,6 +79,8 @@ public class FlowTests : GameTest
         QualitySettings.SetQualityLevel(3, true);
 
         CameraCar cameraCar = Find<CameraCar>();
+        Until(() => cameraCar.target != null);
+        Place(cameraCar.target.GetComponent<ArcadeCar>(), new Vector3(1000, 0, 1000));
         cameraCar.cameras = Cameras.Simple;
         GameHost.Execute("wait 3");
         Assert.Same(cameraCar.target.transform, Find<SimpleCamera>().objectToFollow);

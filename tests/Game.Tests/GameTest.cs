@@ -23,6 +23,25 @@ public abstract class GameTest : IDisposable
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    // Puts a car at rest on a solid pad of its own, a parking place away from the track.
+    protected static void Place(ArcadeCar car, Vector3 at)
+    {
+        BoxCollider pad = new GameObject("pad").AddComponent<BoxCollider>();
+        pad.center = at + new Vector3(0, -0.5f, 0);
+        pad.size = new Vector3(1000, 1, 1000);
+        car.transform.position = at;
+        car.transform.rotation = Quaternion.identity;
+        car.GetComponent<Rigidbody>().velocity = Vector3.zero;
+    }
+
+    protected static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 5000 && !done(); i++)
+        {
+            Engine.Step();
+        }
+    }
+
     public void Dispose()
     {
         Engine.Reset();

@@ -32,14 +32,6 @@ public class RaceTests : GameTest
         return track;
     }
 
-    static void Until(System.Func<bool> done)
-    {
-        for (int i = 0; i < 5000 && !done(); i++)
-        {
-            Engine.Step();
-        }
-    }
-
     static ArcadeCarHumanControl Started(params string[] lines)
     {
         Play(lines.Append("MenuManager.LocalGame").ToArray());
@@ -52,7 +44,7 @@ public class RaceTests : GameTest
             GameHost.Execute("wait 1");
         }
         // Off the track, the bots racing along it cannot ram the player's car.
-        player.ac.transform.position = new Vector3(1000, 0, 1000);
+        Place(player.ac, new Vector3(1000, 0, 1000));
         return player;
     }
 
@@ -120,6 +112,24 @@ public class RaceTests : GameTest
         GameHost.Execute("wait 0.1");
         Assert.Equal(cells, client.path.Select(s => s.ToVector()));
         Assert.All(client.path, s => Assert.Equal(s.ToVector() * client.scale, s.gameObject.transform.position));
+    }
+
+    [Fact]
+    public void ABotDrivingBackOverTheMayhemCrossingWrapsToTheEndOfThePath()
+    {
+        Started("MenuManager.SetGameType 1");
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        Assert.Equal(0, track.cross_id);
+        GameObject last = track.path[track.path.Count - 1].gameObject;
+        ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
+        bot.reverse = true;
+        bot.OnOther(track.path[2].gameObject);
+        bot.OnOther(track.path[1].gameObject);
+        bot.OnOther(track.path[0].gameObject);
+        Assert.Same(last, bot.target);
+        bot.target = track.path[0].gameObject;
+        bot.OnOtherStay(track.path[0].gameObject);
+        Assert.Same(last, bot.target);
     }
 
     [Fact]
