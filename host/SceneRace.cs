@@ -70,6 +70,7 @@ public static partial class Scenes
         }
         track.material = new Material();
         track.scale = 10;
+        track.min_distance = 1;
         track.width = 16;
         track.depth = 16;
 

@@ -130,7 +130,7 @@ public class RandomRaceTrackV3
                 intList.Sort();
 
                 // Removing from the highest index down keeps the remaining indices valid.
-                for (int index2 = intList.Count - 1; index2 > 0; --index2)
+                for (int index2 = intList.Count - 1; index2 >= 0; --index2)
                     map1.RemoveAt(intList[index2]);
             }
         }

@@ -115,6 +115,19 @@ public class RaceTests : GameTest
     }
 
     [Fact]
+    public void TheGeneratorPutsTheWaypointsOfATrackOnDifferentLevels()
+    {
+        GameHost.Boot("Race");
+        RandomRaceTrackV2 scene = Find<RandomRaceTrackV2>();
+        for (int seed = 1700; seed < 1720; seed++)
+        {
+            RandomRaceTrackV3 track = new RandomRaceTrackV3();
+            track.Generate(scene.width, scene.height, scene.depth, scene.step, scene.points, scene.scale, scene.min_distance, seed, RandomRaceTrackV2.RaceType.race);
+            Assert.True(track.path.Select(s => s.y).Distinct().Count() > 1);
+        }
+    }
+
+    [Fact]
     public void ABotDrivingBackOverTheMayhemCrossingWrapsToTheEndOfThePath()
     {
         Started("MenuManager.SetGameType 1");
