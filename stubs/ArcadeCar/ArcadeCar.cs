@@ -33,7 +33,7 @@ public class ArcadeCar : MonoBehaviour
     const float CoastDeceleration = 5f;
     const float BrakeDeceleration = 25f;
     const float HandBrakeSpeed = 5f;
-    const float TurnRate = 90f;
+    const float TurnRate = 180f;
     const float AirTurnRate = 60f;
     const float JumpSpeed = 6f;
     const float FallSpeed = 10f;

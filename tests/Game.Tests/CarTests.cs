@@ -150,6 +150,8 @@ public class CarTests : GameTest
                 Place(bots[i].ac, new Vector3(1000 + 30 * i - 30, 0, 1030 + 20 * i));
             }
         }
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        HashSet<GameObject> targets = new HashSet<GameObject>();
         float driven = 0;
         for (int step = 0; step < 10; step++)
         {
@@ -160,10 +162,10 @@ public class CarTests : GameTest
             {
                 driven += cars[i] == null || bots[i].ac != cars[i] ? 0 : Vector3.Distance(at[i], cars[i].transform.position);
             }
+            // A chasing bot may kill its target, so the targets are taken while they live.
+            targets.UnionWith(bots.Select(bot => bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null));
         }
         Assert.True(driven > 20);
-        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
-        GameObject[] targets = bots.Select(bot => bot is ArcadeCarAILearn learn ? learn.agent.target : ((ArcadeCarAIControl)bot).target).Where(t => t != null).ToArray();
         Assert.NotEmpty(targets);
         foreach (GameObject target in targets)
         {
