@@ -110,7 +110,7 @@ public class CarTests : GameTest
     [Fact]
     public void TheRacingBotsFollowTheTrackOverItsLevels()
     {
-        StartRace();
+        Place(StartRace().ac, new Vector3(1000, 0, 1000));
         RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
         ArcadeCarAIRace[] bots = Object.FindObjectsOfType<ArcadeCarAIRace>();
         Assert.Equal(3, bots.Length);

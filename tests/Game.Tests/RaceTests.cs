@@ -189,14 +189,14 @@ public class RaceTests : GameTest
         long total = profile.total_points;
         foreach (ArcadeCarAIRace each in Object.FindObjectsOfType<ArcadeCarAIRace>())
         {
-            each.points = 50;
+            each.points = 30;
         }
         player.points = 7;
         System.Collections.Generic.List<ArcadeCarControl> ranked = flow.players;
         Until(() => flow.players != ranked);
         Engine.Step();
         Assert.Equal("4/4", uim.score.text);
-        player.points = 60;
+        player.points = 99;
         Until(() => flow.bestPlayer == player);
         player.points = 7;
         flow.round_limit = 0.01f;
@@ -280,7 +280,8 @@ public class RaceTests : GameTest
         Assert.Equal("<color=#e84118>" + player.gameName + "</color>", own.gameName.text);
         ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
         bot.ac.transform.position = player.ac.transform.position + Vector3.right * 20;
-        GameHost.Execute("wait 0.3");
+        player.ShowEnemy();
+        Engine.Step();
         NamePlate plate = bot.ac.GetComponent<NamePlate>();
         Assert.True(plate.canvas.gameObject.activeSelf);
         Assert.Equal(bot.gameName, plate.gameName.text);
