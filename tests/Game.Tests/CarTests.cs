@@ -76,10 +76,10 @@ public class CarTests : GameTest
         GameHost.Execute("wait 2");
         Find<GameFlowManager>().max_bots = 0;
         GameHost.Execute("wait 36");
-        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
-        typeof(RandomRaceTrackV2).GetMethod("LoadTrackFromString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(track, new object[] { Loop });
         ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
         Until(() => player.ac != null);
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        typeof(RandomRaceTrackV2).GetMethod("LoadTrackFromString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(track, new object[] { Loop });
         player.ac.transform.position = track.path[0].gameObject.transform.position;
         player.ac.transform.rotation = Quaternion.Euler(0, 90, 0);
         GameHost.Execute("wait 0.5");
@@ -96,7 +96,7 @@ public class CarTests : GameTest
     {
         ArcadeCarHumanControl player = StartRace();
         Place(player.ac, new Vector3(1000, 0, 1000));
-        ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
+        ArcadeCarAIRace bot = Object.FindObjectsOfType<ArcadeCarAIRace>().First(b => b.ac != null);
         Place(bot.ac, new Vector3(1001, 0, 1000));
         Engine.Step();
         Assert.True(bot.ac.transform.position.x - player.ac.transform.position.x >= 1.99f);

@@ -278,7 +278,7 @@ public class RaceTests : GameTest
         NamePlate own = player.ac.GetComponent<NamePlate>();
         Assert.False(own.canvas.gameObject.activeSelf);
         Assert.Equal("<color=#e84118>" + player.gameName + "</color>", own.gameName.text);
-        ArcadeCarAIRace bot = Find<ArcadeCarAIRace>();
+        ArcadeCarAIRace bot = Object.FindObjectsOfType<ArcadeCarAIRace>().First(b => b.ac != null);
         bot.ac.transform.position = player.ac.transform.position + Vector3.right * 20;
         player.ShowEnemy();
         Engine.Step();
