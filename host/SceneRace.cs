@@ -127,9 +127,11 @@ public static partial class Scenes
     {
         GameObject tile = Node(name);
         tile.tag = "Segment";
+        // The segment is the tile's whole cell, from its level up to the next one.
         BoxCollider area = tile.AddComponent<BoxCollider>();
         area.isTrigger = true;
-        area.size = new Vector3(5, 15, 5);
+        area.center = new Vector3(0, 2.5f, 0);
+        area.size = new Vector3(10, 5, 10);
         tile.AddComponent<Segment>();
         // The road: a flat slab 10 wide whose top is the tile's level, or a ramp rising 5 along the
         // tile's forward axis to the next level.

@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics (the engine is not available here): box colliders that turn with their
 // transform, a Rigidbody that holds velocities, trigger and collision messages sent each fixed step for
-// overlapping bounds when one side has a Rigidbody, solid colliders of two Rigidbodies pushed apart
+// overlapping boxes when one side has a Rigidbody, solid colliders of two Rigidbodies pushed apart
 // sideways, and rays against solid colliders.
 using System.Collections.Generic;
 using System.Linq;
@@ -30,17 +30,43 @@ namespace UnityEngine
             }
         }
 
+        Vector3[] Edges()
+        {
+            Quaternion turn = transform.rotation;
+            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2f;
+            return new[] { turn * new Vector3(half.x, 0, 0), turn * new Vector3(0, half.y, 0), turn * new Vector3(0, 0, half.z) };
+        }
+
+        static float Reach(Vector3[] edges, Vector3 axis)
+        {
+            return edges.Sum(e => Mathf.Abs(Vector3.Dot(e, axis)));
+        }
+
         internal void Bounds(out Vector3 min, out Vector3 max)
         {
             Vector3 middle = transform.TransformPoint(center);
-            Quaternion turn = transform.rotation;
-            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2f;
-            Vector3 x = turn * new Vector3(half.x, 0, 0);
-            Vector3 y = turn * new Vector3(0, half.y, 0);
-            Vector3 z = turn * new Vector3(0, 0, half.z);
-            Vector3 reach = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            Vector3[] edges = Edges();
+            Vector3 reach = new Vector3(Reach(edges, Vector3.right), Reach(edges, Vector3.up), Reach(edges, Vector3.forward));
             min = middle - reach;
             max = middle + reach;
+        }
+
+        // Turned boxes touch unless some face or edge direction of either keeps them apart.
+        internal bool Overlaps(Collider other)
+        {
+            Vector3[] mine = Edges();
+            Vector3[] theirs = other.Edges();
+            Vector3 apart = other.transform.TransformPoint(other.center) - transform.TransformPoint(center);
+            List<Vector3> axes = mine.Concat(theirs).ToList();
+            axes.AddRange(mine.SelectMany(e => theirs.Select(t => Vector3.Cross(e, t))));
+            foreach (Vector3 axis in axes.Where(a => a.sqrMagnitude > 1e-6f).Select(a => a.normalized))
+            {
+                if (Mathf.Abs(Vector3.Dot(apart, axis)) > Reach(mine, axis) + Reach(theirs, axis))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         internal bool Ray(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
@@ -149,7 +175,7 @@ namespace UnityEngine
                         continue;
                     }
                     (Vector3 bMin, Vector3 bMax) = bounds[b];
-                    if (aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z)
+                    if (aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z && a.Overlaps(b))
                     {
                         now.Add((a, b));
                     }
@@ -189,7 +215,7 @@ namespace UnityEngine
                     b.Bounds(out Vector3 bMin, out Vector3 bMax);
                     float x = Mathf.Min(aMax.x - bMin.x, bMax.x - aMin.x);
                     float z = Mathf.Min(aMax.z - bMin.z, bMax.z - aMin.z);
-                    if (bodies[a] == bodies[b] || x <= 0 || z <= 0 || aMin.y > bMax.y || aMax.y < bMin.y)
+                    if (bodies[a] == bodies[b] || x <= 0 || z <= 0 || aMin.y > bMax.y || aMax.y < bMin.y || !a.Overlaps(b))
                     {
                         continue;
                     }

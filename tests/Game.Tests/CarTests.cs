@@ -101,6 +101,15 @@ public class CarTests : GameTest
         Engine.Step();
         Assert.True(bot.ac.transform.position.x - player.ac.transform.position.x >= 1.99f);
 
+        // Turned alike, 2.8 apart across, the bodies do not touch and stay where they are.
+        Place(player.ac, new Vector3(1000, 0, 1000));
+        player.ac.transform.rotation = Quaternion.Euler(0, 45, 0);
+        Place(bot.ac, new Vector3(1000, 0, 1004));
+        bot.ac.transform.rotation = Quaternion.Euler(0, 45, 0);
+        Engine.Step();
+        Assert.Equal(4f, bot.ac.transform.position.z - player.ac.transform.position.z, 1);
+
+        player.ac.transform.rotation = Quaternion.identity;
         Place(bot.ac, new Vector3(1000, 0, 990));
         Engine.Step();
         Assert.Equal(new[] { 100f, 100f, 8f, 100f }, player.detection.Select(d => (float)System.Math.Round(d, 1)));
@@ -112,6 +121,8 @@ public class CarTests : GameTest
     {
         Place(StartRace().ac, new Vector3(1000, 0, 1000));
         RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        // One match for the whole run: a new match lays a new track.
+        Find<GameFlowManager>().points_limit = float.MaxValue;
         ArcadeCarAIRace[] bots = Object.FindObjectsOfType<ArcadeCarAIRace>();
         Assert.Equal(3, bots.Length);
         HashSet<GameObject>[] entered = bots.Select(b => new HashSet<GameObject>()).ToArray();
