@@ -16,12 +16,7 @@ public class CarTests : GameTest
         ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
         player.CancelInvoke("SpawnSkillCheck");
         GameHost.Execute("wait 36");
-        Assert.False(Find<GameFlowManager>().warmup);
-        while (player.ac == null)
-        {
-            GameHost.Execute("wait 1");
-        }
-        return player;
+        return PlayerInCar();
     }
 
     [Fact]
@@ -76,8 +71,7 @@ public class CarTests : GameTest
         GameHost.Execute("wait 2");
         Find<GameFlowManager>().max_bots = 0;
         GameHost.Execute("wait 36");
-        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
-        Until(() => player.ac != null);
+        ArcadeCarHumanControl player = PlayerInCar();
         RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
         typeof(RandomRaceTrackV2).GetMethod("LoadTrackFromString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(track, new object[] { Loop });
         player.ac.transform.position = track.path[0].gameObject.transform.position;

@@ -34,6 +34,18 @@ public abstract class GameTest : IDisposable
         car.GetComponent<Rigidbody>().velocity = Vector3.zero;
     }
 
+    // The player once warmup is over, as soon as a car of its own stands on the track.
+    protected static ArcadeCarHumanControl PlayerInCar()
+    {
+        Assert.False(Find<GameFlowManager>().warmup);
+        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
+        while (player.ac == null)
+        {
+            GameHost.Execute("wait 1");
+        }
+        return player;
+    }
+
     protected static void Until(System.Func<bool> done)
     {
         for (int i = 0; i < 5000 && !done(); i++)

@@ -37,12 +37,7 @@ public class RaceTests : GameTest
         Play(lines.Append("MenuManager.LocalGame").ToArray());
         Track();
         GameHost.Execute("wait 36");
-        Assert.False(Find<GameFlowManager>().warmup);
-        ArcadeCarHumanControl player = Find<ArcadeCarHumanControl>();
-        while (player.ac == null)
-        {
-            GameHost.Execute("wait 1");
-        }
+        ArcadeCarHumanControl player = PlayerInCar();
         // Off the track, the bots racing along it cannot ram the player's car.
         Place(player.ac, new Vector3(1000, 0, 1000));
         return player;
