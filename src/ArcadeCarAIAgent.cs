@@ -51,10 +51,9 @@ public class ArcadeCarAIAgent : Agent
         float dirRight = Vector3.Dot(dirToTarget, ac.transform.right);
         float distTarget = Vector3.Distance(ac.transform.position, localTarget);
 
-        // These repeat the target values, so the last two observations duplicate dirRight and
-        // distTarget.
-        float dirRigth2 = Vector3.Dot(dirToTarget, ac.transform.right);
-        float distTarget2 = Vector3.Distance(ac.transform.position, localTarget);
+        // The same two values for the secondary target.
+        float dirRigth2 = Vector3.Dot(dirToSecondaryTarget, ac.transform.right);
+        float distTarget2 = Vector3.Distance(ac.transform.position, secondary);
 
         sensor.AddObservation(dirForward);
         sensor.AddObservation(dirRight);
@@ -225,7 +224,8 @@ public class ArcadeCarAIAgent : Agent
         }
 
         path = rr.path;
-        // The car starts at path_index, but target is the segment after it.
+        // The car starts at path_index; target is the segment after it, and path_index moves on to
+        // it.
         path_index = Random.Range(0, path.Count);
         segments = path.Count;
 
@@ -237,13 +237,14 @@ public class ArcadeCarAIAgent : Agent
 
             int tmp_i = path_index;
 
-            // At the last index tmp_i becomes 0, so target is path[1], not path[0].
+            // At the last index tmp_i becomes -1, so target wraps to path[0].
             if ((tmp_i + 1) >= path.Count)
             {
-                tmp_i = 0;
+                tmp_i = -1;
             }
 
             target = path[tmp_i + 1].gameObject;
+            path_index = tmp_i + 1;
 
             // tmp_i = -2 makes tmp_i + 2 equal 0, so the secondary target wraps to path[0].
             if ((tmp_i + 2) >= path.Count)
@@ -314,9 +315,8 @@ public class ArcadeCarAIAgent : Agent
                     segments -= 1;
                 }
 
-                // The wrap happens at Count - 1, so forward travel never sets path_index to the
-                // last segment.
-                if (path_index >= path.Count - 1)
+                // Past the last segment forward travel wraps to 0.
+                if (path_index > path.Count - 1)
                 {
                     path_index = 0;
                     // The checkpoint reward grows with the time left: reaching it with 7 s to
@@ -350,9 +350,13 @@ public class ArcadeCarAIAgent : Agent
                         secondary_target = path[path.Count - 1].gameObject;
                     }
                 }
-                else
+                else if (!reverse)
                 {
                     secondary_target = path[0].gameObject;
+                }
+                else
+                {
+                    secondary_target = path[path_index - 1].gameObject;
                 }
 
                 timer = 10.0f;

@@ -145,16 +145,17 @@ public class ArcadeCarAIControl : ArcadeCarControl
             return;
         }
 
+        int targets_amount_min_tmp = Mathf.Min(targets_amount_min, pl.Count - 1);
         int targets_amount_max_tmp = targets_amount_max;
 
-        if(targets_amount_max_tmp >= pl.Count)
+        if(targets_amount_min_tmp + targets_amount_max_tmp > pl.Count)
         {
-            targets_amount_max_tmp = pl.Count - 1;
+            targets_amount_max_tmp = pl.Count - targets_amount_min_tmp;
         }
 
         // GetRange uses the second value as a count: with 6 players, min 1 and max 5 it takes
         // indices 1..5, skipping the first sorted entry.
-        pl = pl.GetRange(targets_amount_min, targets_amount_max_tmp);
+        pl = pl.GetRange(targets_amount_min_tmp, targets_amount_max_tmp);
 
         pl.Sort(objC);
         pl.Reverse();

@@ -231,7 +231,7 @@ public class ArcadeCarAIRace : ArcadeCarControl {
             if (otherPlayer) {
                 ac.speed = -1;
             }
-            overwriteSpeed -= Time.fixedTime;
+            overwriteSpeed -= Time.deltaTime;
         } else {
             ac.jump = false;
             otherPlayer = false;

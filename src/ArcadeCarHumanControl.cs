@@ -241,7 +241,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
     //startar spawnar o controle de fuel
     void SpawnSkillCheck()
     {
-        if (ac != null && isClient)
+        if (ac != null && hasAuthority && sk != null)
         {
             sk.StartSkillCheck();
         }
@@ -328,6 +328,15 @@ public class ArcadeCarHumanControl : ArcadeCarControl
     void OnDisable()
     {
         playerActions.Destroy();
+        CancelInvoke("SpawnSkillCheck");
+        CancelInvoke("SetName");
+        CancelInvoke("ShowEnemy");
+        if (sk != null)
+        {
+            sk.OnSkillCheckFail.RemoveListener(OnMissSkillCheck);
+            sk.OnSkillCheckGreat.RemoveListener(OnGreatSkillCheck);
+            sk.OnSkillCkeckGood.RemoveListener(OnGoodSkillCheck);
+        }
     }
 
 
@@ -457,13 +466,16 @@ public class ArcadeCarHumanControl : ArcadeCarControl
             uim.mode_text(mode);
         }
         //set skillcheck
-        if (playerActions.SkillCheck.IsPressed)
+        if (sk != null)
         {
-            sk.input = true;
-        }
-        else
-        {
-            sk.input = false;
+            if (playerActions.SkillCheck.IsPressed)
+            {
+                sk.input = true;
+            }
+            else
+            {
+                sk.input = false;
+            }
         }
 
         //controls  pause

@@ -74,6 +74,7 @@ public class CarDamager : MonoBehaviour
             if (owner.GetComponent<ArcadeCarHumanControl>() == null)
             {
                 human.SetActive(false);
+                humanPlayer = false;
                 return;
             }
             humanPlayer = true;
@@ -84,10 +85,12 @@ public class CarDamager : MonoBehaviour
     void FixedUpdate()
     {
         // Below y -100 the car counts as out of the level. All lives go at once. Destroy is
-        // deferred, so OnDeath still runs in this frame.
+        // deferred, so OnDeath still runs in this frame; switching this component off keeps the
+        // frame's later fixed steps from reporting the death again.
         if (transform.position.y < -100)
         {
             Destroy(gameObject);
+            enabled = false;
             if (owner != null)
             {
                 owner.Networklives = 0;

@@ -108,6 +108,13 @@ public class CarTests : GameTest
         Engine.Step();
         Assert.Equal(new[] { 100f, 100f, 8f, 100f }, player.detection.Select(d => (float)System.Math.Round(d, 1)));
         Assert.Equal(8f, bot.detection[0], 1);
+
+        // After touching the player's car, the racing bot backs away at full reverse for a second.
+        Place(bot.ac, player.ac.transform.position + Vector3.right);
+        GameHost.Execute("wait 0.1");
+        Place(bot.ac, new Vector3(1000, 0, 1030));
+        GameHost.Execute("wait 0.5");
+        Assert.Equal(-1f, bot.ac.speed);
     }
 
     [Fact]
@@ -172,6 +179,22 @@ public class CarTests : GameTest
         }
         Assert.True(driven > 20);
         Assert.NotEmpty(targets);
+        if (type == typeof(ArcadeCarAIControl))
+        {
+            // With the settings' minimum of targets at 2, each bot still picks one of the cars.
+            ArcadeCarControl[] drivers = bots.Append(player).Where(b => b.ac != null).ToArray();
+            for (int i = 0; i < drivers.Length; i++)
+            {
+                Place(drivers[i].ac, new Vector3(1000 + 20 * i, 0, 1040));
+            }
+            foreach (ArcadeCarAIControl bot in bots.Where(b => b.ac != null))
+            {
+                bot.targets_amount_min = 2;
+                bot.target = null;
+            }
+            Engine.Step();
+            Assert.All(bots.Where(b => b.ac != null), b => Assert.Equal("Player", ((ArcadeCarAIControl)b).target.tag));
+        }
         foreach (GameObject target in targets)
         {
             if (type == typeof(ArcadeCarAIControl))

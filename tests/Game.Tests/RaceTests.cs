@@ -5,6 +5,7 @@ using BayatGames.SaveGameFree;
 using Jaltevel;
 using Mirror;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class RaceTests : GameTest
@@ -246,6 +247,8 @@ public class RaceTests : GameTest
 
         SkillCheck sk = Find<SkillCheck>();
         int points = player.points;
+        // A check may already have run during warmup.
+        (int great, int miss) = (player.playerData.total_great, player.playerData.total_miss);
         Until(() => sk.panel.activeSelf);
         Until(() => !sk.panel.activeSelf);
         Assert.InRange(player.fuel, 0f, 0.1f);
@@ -254,8 +257,7 @@ public class RaceTests : GameTest
         GameHost.Execute("release Q");
         Assert.False(sk.panel.activeSelf);
         Assert.Equal(points + Points.miss_skillcheck + Points.great_skillcheck, player.points);
-        Assert.Equal(1, player.playerData.total_great);
-        Assert.Equal(1, player.playerData.total_miss);
+        Assert.Equal((great + 1, miss + 1), (player.playerData.total_great, player.playerData.total_miss));
         Assert.True(player.fuel >= 3f);
 
         player.carDamager.OnKill.Invoke(Find<ArcadeCarAIRace>());
@@ -263,6 +265,37 @@ public class RaceTests : GameTest
         Engine.Step();
         Assert.True(cameraCar.photoMode.hud.activeSelf);
         Assert.Single(Directory.GetFiles(Path.Combine(dataDir, "Screenshots")));
+
+        // Another player's car on this host starts no skill checks here.
+        player.CancelInvoke("SpawnSkillCheck");
+        GameMaster.settings["match"]["skillcheck_timer_start"] = 0;
+        GameMaster.settings["match"]["skillcheck_timer_max"] = 1;
+        ArcadeCarHumanControl other = Object.Instantiate(Find<NetworkManager>().playerPrefab).GetComponent<ArcadeCarHumanControl>();
+        GameMaster.load_settings();
+        Until(() => other.ac != null);
+        Place(other.ac, new Vector3(1100, 0, 1000));
+        for (int i = 0; i < 100; i++)
+        {
+            Engine.Step();
+            Assert.False(sk.panel.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void InARaceWithoutASkillCheckTheKeysStillDriveTheCar()
+    {
+        GameHost.Boot();
+        GameHost.Execute("MenuManager.LocalGame");
+        GameHost.Execute("SceneTransitioner.Transition");
+        Until(() => SceneManager.GetActiveScene().name == "Race");
+        Find<SkillCheck>().gameObject.SetActive(false);
+        Track();
+        GameHost.Execute("wait 36");
+        ArcadeCarHumanControl player = PlayerInCar();
+        Place(player.ac, new Vector3(1000, 0, 1000));
+        GameHost.Execute("press W");
+        GameHost.Execute("wait 1");
+        Assert.True(player.ac.transform.position.z > 1005);
     }
 
     [Fact]
