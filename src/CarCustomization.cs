@@ -61,29 +61,30 @@ public class CarCustomization : MonoBehaviour
 	}
 
     /// <summary>
-    /// Reactivates the current parts. The out_of_range flag is read by CarDamager, which enables
-    /// the speed effects only while this is false.
+    /// Reactivates the current parts; a negative or too large index stands for the first part, as
+    /// in Start. The out_of_range flag is read by CarDamager, which enables the speed effects only
+    /// while this is false.
     /// </summary>
     public void Show()
     {
-        if (car_back.Count > 0 && part_back < car_back.Count)
+        if (car_back.Count > 0)
         {
-            car_back[part_back].SetActive(true);
+            car_back[part_back > -1 && part_back < car_back.Count ? part_back : 0].SetActive(true);
         }
 
-        if (car_front.Count > 0 && part_front < car_front.Count)
+        if (car_front.Count > 0)
         {
-            car_front[part_front].SetActive(true);
+            car_front[part_front > -1 && part_front < car_front.Count ? part_front : 0].SetActive(true);
         }
 
-        if (car_midle.Count > 0 && part_midle < car_midle.Count)
+        if (car_midle.Count > 0)
         {
-            car_midle[part_midle].SetActive(true);
+            car_midle[part_midle > -1 && part_midle < car_midle.Count ? part_midle : 0].SetActive(true);
         }
 
-        if (part_base < car_base.Count)
+        if (car_base.Count > 0)
         {
-            car_base[part_base].SetActive(true);
+            car_base[part_base > -1 && part_base < car_base.Count ? part_base : 0].SetActive(true);
         }
 
         effects.SetActive(true);
@@ -100,24 +101,24 @@ public class CarCustomization : MonoBehaviour
 
     public void Hide()
     {
-        if (car_back.Count > 0 && part_back < car_back.Count)
+        if (car_back.Count > 0)
         {
-            car_back[part_back].SetActive(false);
+            car_back[part_back > -1 && part_back < car_back.Count ? part_back : 0].SetActive(false);
         }
 
-        if (car_front.Count > 0 && part_front < car_front.Count)
+        if (car_front.Count > 0)
         {
-            car_front[part_front].SetActive(false);
+            car_front[part_front > -1 && part_front < car_front.Count ? part_front : 0].SetActive(false);
         }
 
-        if (car_midle.Count > 0 && part_midle < car_midle.Count)
+        if (car_midle.Count > 0)
         {
-            car_midle[part_midle].SetActive(false);
+            car_midle[part_midle > -1 && part_midle < car_midle.Count ? part_midle : 0].SetActive(false);
         }
 
-        if (part_base < car_base.Count)
+        if (car_base.Count > 0)
         {
-            car_base[part_base].SetActive(false);
+            car_base[part_base > -1 && part_base < car_base.Count ? part_base : 0].SetActive(false);
         }
 
         effects.SetActive(false);
@@ -147,12 +148,12 @@ public class CarCustomization : MonoBehaviour
 
         if (random_car)
         {
-            // Integer Random.Range excludes its upper bound, so with Count 3 this yields 0 or 1.
-            part_back = Random.Range(0, car_back.Count - 1);
-            part_front = Random.Range(0, car_front.Count - 1);
-            part_midle = Random.Range(0, car_midle.Count - 1);
-            part_base = Random.Range(0, car_base.Count - 1);
-            part_wheel = Random.Range(0, wheels.Count - 1);
+            // Integer Random.Range excludes its upper bound, so with Count 3 this yields 0, 1 or 2.
+            part_back = Random.Range(0, car_back.Count);
+            part_front = Random.Range(0, car_front.Count);
+            part_midle = Random.Range(0, car_midle.Count);
+            part_base = Random.Range(0, car_base.Count);
+            part_wheel = Random.Range(0, wheels.Count);
         }
         else
         {
@@ -168,9 +169,9 @@ public class CarCustomization : MonoBehaviour
         {
             foreach (Part_Color part_color in colors)
             {
-                part_color.alt = Random.Range(0, car_color.Count - 1);
-                part_color.alt2 = Random.Range(0, car_color.Count - 1);
-                part_color.main = Random.Range(0, base_color.Count - 1);
+                part_color.alt = Random.Range(0, car_color.Count);
+                part_color.alt2 = Random.Range(0, car_color.Count);
+                part_color.main = Random.Range(0, base_color.Count);
             }
         }
 

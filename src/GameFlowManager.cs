@@ -164,9 +164,13 @@ public class GameFlowManager : NetworkBehaviour
         randomRaceTrack.Generate();
 
         countdown_audio_offset = 0;
+        countdown_start = false;
         // Keeps the normal round length so a parkour round, which overwrites round_limit, cannot
-        // carry over into the next match.
-        bk_limit = round_limit;
+        // carry over into the next match; a finished round's limit below 0 is not kept.
+        if (round_limit >= 0)
+        {
+            bk_limit = round_limit;
+        }
 
 
         MasterManager manager = FindObjectOfType<MasterManager>();
@@ -428,7 +432,7 @@ public class GameFlowManager : NetworkBehaviour
                 }
             }
             
-            if (players[0].human)
+            if (players.Count > 0 && players[0] != null && players[0].human)
             {
                 Debug.Log("Player won the race");
                 players[0].ExtraRewards(100);

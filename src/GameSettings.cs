@@ -8,7 +8,7 @@ using UnityEngine;
 public class GameSettings
 {
     public int width = 1024;
-    public int height = 728;
+    public int height = 768;
     public int resolution_scaling = 100;
     public int preset;
     public bool fullscreen;

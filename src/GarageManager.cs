@@ -32,6 +32,7 @@ public class GarageManager : MonoBehaviour
         foreach(GarageSegment segment in item_holder)
         {
             Destroy(segment.item_holder);
+            Destroy(segment.gameObject);
         }
 
         item_holder = new List<GarageSegment>();

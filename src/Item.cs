@@ -23,6 +23,7 @@ public class Item : MonoBehaviour
     public bool original;
     public int car_id;
     bool premium = false;
+    bool part_blocked;
     [Header("VFX")]
     public GameObject vfx_preview;
     public GameObject vfx_delete;
@@ -229,11 +230,12 @@ public class Item : MonoBehaviour
     }
 
     /// <summary>
-    /// Rechecked every frame so the button pair follows changes to the premium flag.
+    /// Rechecked every frame so the button pair follows changes to the premium flag; an imported
+    /// loose part stays blocked.
     /// </summary>
     public void Update()
     {
-        if (carCustomization[car_id].premium && !premium)
+        if ((carCustomization[car_id].premium && !premium) || part_blocked)
         {
             button.gameObject.SetActive(false);
             blocked.gameObject.SetActive(true);
@@ -281,6 +283,7 @@ public class Item : MonoBehaviour
         }
 
         // Imported loose parts keep the button blocked; only presets and wheels stay usable.
+        part_blocked = kind != Kind.preset && kind != Kind.wheel;
         switch (this.kind)
         {
             case Kind.part_front:

@@ -113,9 +113,12 @@ public class PlayerControls : MonoBehaviour
             }
         }
 
-        load.onClick.AddListener(() => LoadBindings());
+        load.onClick.RemoveAllListeners();
+        save.onClick.RemoveAllListeners();
+        reset.onClick.RemoveAllListeners();
+        load.onClick.AddListener(() => { LoadBindings(); ShowBinding(); });
         save.onClick.AddListener(() => SaveBindings());
-        reset.onClick.AddListener(() => playerActions.Reset());
+        reset.onClick.AddListener(() => { playerActions.Reset(); ShowBinding(); });
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(uic_holder.GetComponent<RectTransform>());
     }

@@ -20,6 +20,7 @@ public class SceneTransitioner : MonoBehaviour
 	public void Transition() {
 		LoadingScreen.Instance.Show (SceneManager.LoadSceneAsync(sceneToTransitionTo));
 		down = true;
+		done = true;
 	}
 
 	float volume = 0.001f;

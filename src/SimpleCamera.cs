@@ -67,11 +67,11 @@ public class SimpleCamera : MonoBehaviour
         if (objectToFollow == null || objectToLookAt == null)
             return;
 
-        // While inactive, keep the smoothed points on the targets so switching on doesn't swing
-        // from stale values.
+        // While inactive, keep the smoothed look direction and follow point on the targets so
+        // switching on doesn't swing from stale values.
         if(!active)
         {
-            m_look = objectToLookAt.position;
+            m_look = objectToLookAt.position - transform.position;
             m_follow = objectToFollow.position;
             return;
         }

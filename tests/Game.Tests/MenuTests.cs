@@ -179,6 +179,13 @@ public class MenuTests : GameTest
         Assert.True(premium.blocked.gameObject.activeSelf && !premium.button.gameObject.activeSelf);
         premium.Blocked();
         Assert.True(Find<MenuManager>().premium.activeSelf);
+
+        // An owned loose part stays blocked after the frame it was imported in.
+        Data.items.Add(new ItemData { car_id = 13, kind = Item.Kind.part_front, value = 2 });
+        GameHost.Execute("GarageManager.Refresh");
+        GameHost.Execute("wait 0.1");
+        Item part = garage.item_holder[13].item_holder.GetComponentsInChildren<Item>().Single(i => i.kind == Item.Kind.part_front);
+        Assert.True(part.blocked.gameObject.activeSelf && !part.button.gameObject.activeSelf);
     }
 
     [Fact]
@@ -196,6 +203,19 @@ public class MenuTests : GameTest
         Assert.True(car.car_base[10].activeSelf && car.effects.activeSelf);
 
         GameHost.Execute("MenuManager.SubmitCode partpack");
+        GameHost.Execute("GarageManager.Refresh");
+        GameHost.Execute("GarageManager.Next");
+        // A wheel of car 13 leaves the glider's unset front, back and middle: car 13 shows, hides
+        // and shows again its first part in each.
+        Find<GarageManager>().item_holder[13].item_holder.GetComponentsInChildren<Item>().First(i => i.kind == Item.Kind.wheel).Equip();
+        GameHost.Boot();
+        car = Find<CarCustomization>();
+        Assert.Equal(-1, Data.equiped.part_front);
+        car.Hide();
+        Assert.False(car.car_front[0].activeSelf || car.car_back[0].activeSelf || car.car_midle[0].activeSelf);
+        car.Show();
+        Assert.True(car.car_front[0].activeSelf && car.car_back[0].activeSelf && car.car_midle[0].activeSelf);
+
         GameHost.Execute("GarageManager.Refresh");
         GameHost.Execute("GarageManager.Next");
         Find<GarageManager>().item_holder[13].item_holder.GetComponentInChildren<Item>().Equip();
@@ -284,7 +304,9 @@ public class MenuTests : GameTest
         Assert.Equal("Keyboard: K", Rows()[0].control_keyboard.text);
         Click(controls.reset);
         Assert.Equal("Keyboard: W", controls.playerActions.Actions[0].Bindings[0].ToString());
+        Assert.Equal("Keyboard: W", Rows()[0].control_keyboard.text);
         Click(controls.load);
         Assert.Equal("Keyboard: K", controls.playerActions.Actions[0].Bindings[0].ToString());
+        Assert.Equal("Keyboard: K", Rows()[0].control_keyboard.text);
     }
 }

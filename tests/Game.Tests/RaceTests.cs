@@ -200,6 +200,32 @@ public class RaceTests : GameTest
         Assert.Equal(2, uim.state);
         Assert.IsType<ArcadeCarAIRace>(flow.players[0]);
         Assert.Equal((races + 2, 1, total + 7, 1, profile.exp), Saved());
+
+        // In debug mode the next match keeps the round length instead of the finished one's.
+        flow.debug = true;
+        Until(() => flow.warmup);
+        Until(() => !flow.warmup);
+        Engine.Step();
+        Assert.False(flow.done);
+    }
+
+    [Fact]
+    public void ADedicatedServerWithoutPlayersEndsItsRoundAndStartsTheNext()
+    {
+        GameMaster.load_settings();
+        GameMaster.local_game = false;
+        GameMaster.start_server = true;
+        GameMaster.settings["match"]["min_players"] = 0;
+        GameMaster.settings["match"]["max_bots"] = 0;
+        GameMaster.settings["match"]["warmup"] = 1;
+        GameMaster.settings["match"]["lenght"] = 1;
+        GameHost.Boot("Race");
+        GameMaster.load_settings();
+        GameFlowManager flow = Find<GameFlowManager>();
+        Until(() => flow.done);
+        Assert.Empty(flow.players);
+        Until(() => flow.warmup);
+        Assert.False(flow.done);
     }
 
     static (int, int, long, int, int) Saved()
