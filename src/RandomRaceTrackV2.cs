@@ -684,6 +684,13 @@ public class RandomRaceTrackV2 : NetworkBehaviour
                 }
         }
         path = segments;
+        // In mayhem the cross segment comes again just before the split, so path follows the
+        // branch.
+        if (split_id > -1)
+        {
+            path = new List<MapSegment>(segments);
+            path.Insert(split_id, segments[cross_id]);
+        }
     }
 
     private void GeneratePath(MapSegment start, MapSegment end, ref List<Vector3> m_points, bool save=false)
@@ -806,8 +813,8 @@ public class RandomRaceTrackV2 : NetworkBehaviour
                     var ramp2 = new Vector3(tl.x + direction.x, tl.y + (direction.y*2), tl.z + direction.z);
                     if (!Contains(map, ramp1) || !Contains(map, ramp2))
                     {
-                        // The target cell was already removed above. Skipping here leaves it out
-                        // of map.
+                        // The target cell was already removed above, so it is put back.
+                        map.Add(tl + direction.ToVector());
                         continue;
                     }
 
@@ -821,9 +828,9 @@ public class RandomRaceTrackV2 : NetworkBehaviour
 
                 Direction3 old_direction = last_direction;
                 last_direction = direction;
-                // The post-increment passes round unchanged, so the timeout is still measured from
-                // the original start time.
-                if (!DropSegment(tl + direction.ToVector(), ref map, end, start, round++))
+                // round is passed unchanged, so the timeout is measured from the original start
+                // time.
+                if (!DropSegment(tl + direction.ToVector(), ref map, end, start, round))
                 {
                     // Backtracking puts every claimed cell back and restores the previous
                     // direction, so sibling branches see the same state.

@@ -266,7 +266,10 @@ public class RandomRaceTrackV3
                     Vector3 item = new Vector3(tl.X + (float)direction3.x, tl.Y, tl.Z + (float)direction3.z);
                     Vector3 vector3 = new Vector3(tl.X + (float)direction3.x, tl.Y + (float)direction3.y * 2f, tl.Z + (float)direction3.z);
                     if (!this.Contains(map, item) || !this.Contains(map, vector3))
+                    {
+                        map.Add(tl + direction3.ToSystemVector());
                         continue;
+                    }
                     vector3List.Add(item);
                     map.Remove(item);
                     vector3List.Add(vector3);
@@ -275,7 +278,7 @@ public class RandomRaceTrackV3
                 // Kept so a failed branch can restore the previous heading.
                 Direction3 lastDirection = this.last_direction;
                 this.last_direction = direction3;
-                if (!this.DropSegment(tl + direction3.ToSystemVector(), ref map, end, start, round++))
+                if (!this.DropSegment(tl + direction3.ToSystemVector(), ref map, end, start, round))
                 {
                     foreach (Vector3 vector3 in vector3List)
                         map.Add(vector3);

@@ -108,6 +108,16 @@ public class RaceTests : GameTest
         GameHost.Execute("wait 0.1");
         Assert.Equal(cells, client.path.Select(s => s.ToVector()));
         Assert.All(client.path, s => Assert.Equal(s.ToVector() * client.scale, s.gameObject.transform.position));
+
+        // A mayhem track of three waypoints branches at its crossing, which the path passes again
+        // where the branch starts.
+        RandomRaceTrackV3 branched = new RandomRaceTrackV3();
+        branched.Generate(client.width, client.height, client.depth, client.step, 3, client.scale, client.min_distance, 1700, RandomRaceTrackV2.RaceType.mayhem);
+        client.string_track = "{\"segments\" : [" + string.Join(",", branched.segments) + "],\"overwrite\" : [],\"cross_id\" : " + branched.cross_id + ",\"split_id\" : " + branched.split_id + "}";
+        GameHost.Execute("wait 0.1");
+        Assert.True(client.split_id > 0);
+        Assert.Same(client.path[client.cross_id], client.path[client.split_id]);
+        Assert.Equal(branched.path.Select(s => s.ToVector()), client.path.Select(s => s.ToVector()));
     }
 
     [Fact]
