@@ -143,7 +143,7 @@ public class ArcadeCarAIAgent : Agent
             mult = 4;
         }
 
-        Vector3 newDir = ((dirToTarget * (float)mult) + dirToSecondaryTarget) / (float)(mult + 1);
+        Vector3 newDir = ((dirToTarget * mult) + dirToSecondaryTarget) / (mult + 1);
 
         if (mult == 0)
         {
@@ -164,7 +164,7 @@ public class ArcadeCarAIAgent : Agent
 
         // angle is the sideways offset divided by the distance to the blended point, roughly the
         // sine of the heading error.
-        float avgDist = Vector3.Distance(((localTarget * (float)mult) + secondary) / (float)(mult + 1), ac.transform.position);
+        float avgDist = Vector3.Distance(((localTarget * mult) + secondary) / (mult + 1), ac.transform.position);
         float angle = relativeDir2 / avgDist;
 
         // Offsets below 0.1 are zeroed so the car does not weave on straights.

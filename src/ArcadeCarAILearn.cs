@@ -38,10 +38,10 @@ public class ArcadeCarAILearn : ArcadeCarControl
         {
             try
             {
-                fill_min = (float) (float) Jaltevel.GameMaster.settings["bots"]["fill_min"];
-                fill_max = (float) (float) Jaltevel.GameMaster.settings["bots"]["fill_max"];
-                select_boost_delay = (float) (float) Jaltevel.GameMaster.settings["bots"]["select_boost_delay"];
-                select_boost_period = (float) (float) Jaltevel.GameMaster.settings["bots"]["select_boost_period"];
+                fill_min = (float)Jaltevel.GameMaster.settings["bots"]["fill_min"];
+                fill_max = (float)Jaltevel.GameMaster.settings["bots"]["fill_max"];
+                select_boost_delay = (float)Jaltevel.GameMaster.settings["bots"]["select_boost_delay"];
+                select_boost_period = (float)Jaltevel.GameMaster.settings["bots"]["select_boost_period"];
                 targets_amount_min = (int) Jaltevel.GameMaster.settings["bots"]["targets_amount_min"];
                 targets_amount_max = (int) Jaltevel.GameMaster.settings["bots"]["targets_amount_max"];
                 select_boost_override = (string) Jaltevel.GameMaster.settings["bots"]["select_boost_override"];

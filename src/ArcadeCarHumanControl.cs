@@ -624,7 +624,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
             uim.points.text = points.ToString();
             uim.progress.value = 0;
             uim.speed.text ="0 Km/h";
-            uim.health.value = (float) lives / (float) livesMax;
+            uim.health.value = (float) lives / livesMax;
             if (ac == null)
             {
                 uim.health.value = 0;

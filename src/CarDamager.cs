@@ -49,7 +49,7 @@ public class CarDamager : MonoBehaviour
         {
             try
             {
-                impactSpeed = (float)(float)GameMaster.settings["match"]["car_damage_speed"];
+                impactSpeed = (float)GameMaster.settings["match"]["car_damage_speed"];
             }
             catch { Debug.LogError("Failed to load settings"); }
         }

@@ -44,7 +44,7 @@ public class GameData : MonoBehaviour
 
         // The saved scaling is stored as a percentage in steps of 25 and the slider holds the step
         // count, e.g. 75 / 25 = 3; integer division drops any remainder.
-        scale.value = (float)(gameSettings.resolution_scaling / 25);
+        scale.value = gameSettings.resolution_scaling / 25;
         scaleValue.text = gameSettings.resolution_scaling.ToString();
 
         Resolution[] resolutions = Screen.resolutions;
@@ -89,7 +89,7 @@ public class GameData : MonoBehaviour
     public void ChangeVolume(Slider change)
     {
         masterMixer.SetFloat("MasterVolume", Mathf.Log(change.value) * 20f);
-        gameSettings.volume = (float)change.value;
+        gameSettings.volume = change.value;
         Save();
     }
 

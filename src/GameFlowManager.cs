@@ -260,7 +260,7 @@ public class GameFlowManager : NetworkBehaviour
     void SpawnBots()
     {
         int added = 0;
-        if (!base.isServer)
+        if (!isServer)
         {
             return;
         }
@@ -506,7 +506,7 @@ public class GameFlowManager : NetworkBehaviour
     /// <summary>
     /// Orders cars by points, lowest first.
     /// </summary>
-    private class sort : System.Collections.Generic.IComparer<ArcadeCarControl>
+    private class sort : IComparer<ArcadeCarControl>
     {
         public int Compare(ArcadeCarControl _objA,ArcadeCarControl _objB)
         {

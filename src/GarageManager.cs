@@ -39,7 +39,7 @@ public class GarageManager : MonoBehaviour
 
         for (int i = 0; i < carCustomization.Count; i++)
         {
-            GameObject childObject = Instantiate(segment_prefab, segment_holder.transform) as GameObject;
+            GameObject childObject = Instantiate(segment_prefab, segment_holder.transform);
             childObject.transform.localScale = Vector3.one;
             item_holder.Add(childObject.GetComponent<GarageSegment>());
             // The header uses the name at the same index as the car, so the names list must have
@@ -65,7 +65,7 @@ public class GarageManager : MonoBehaviour
         for (int i = 0; i < items.Count; i++)
         {
             // car_id picks the segment, so it must be a valid index into item_holder.
-            GameObject childObject = Instantiate(item_prefab, item_holder[items[i].car_id].item_holder.transform) as GameObject;
+            GameObject childObject = Instantiate(item_prefab, item_holder[items[i].car_id].item_holder.transform);
             childObject.transform.localScale = Vector3.one;
             childObject.GetComponent<Item>().carCustomization = carCustomization;
             childObject.GetComponent<Item>().playerData = playerData;

@@ -243,50 +243,50 @@ public class PlayerData {
             {
                 // Example: amount 5 wins, generated at 12 wins so the target is 17. At 15 wins,
                 // (15 − 12) / 5 = 0.6, stored as 60.
-                progress = (float)(total_cars - ((float)c.cars - (float)c.data.cars)) / (float) c.data.cars;
+                progress = (total_cars - ((float)c.cars - c.data.cars)) / c.data.cars;
             }
                 
             if (c.data.wins > 0)
             {
-                progress = (float)(total_wins - ((float)c.wins - (float)c.data.wins)) / (float)c.data.wins;
+                progress = (total_wins - ((float)c.wins - c.data.wins)) / c.data.wins;
             }
                 
             if ((int)c.data.points > 0)
             {
-                progress = (float)(total_points - ((float)c.points - (float)c.data.points)) / (float) c.data.points;
+                progress = (total_points - ((float)c.points - c.data.points)) / c.data.points;
             }
                 
             if (c.data.level > 0)
             {
-                progress = (float)(level - ((float)c.level - (float)c.data.level)) / (float) c.data.level;
+                progress = (level - ((float)c.level - c.data.level)) / c.data.level;
             }
             if (c.data.damage > 0)
             {
-                progress = (float)(total_damage - ((float)c.damage - (float)c.data.damage)) / (float) c.data.damage;
+                progress = (total_damage - ((float)c.damage - c.data.damage)) / c.data.damage;
             }
             if (c.data.die > 0)
             {
-                progress = (float)(total_deaths - ((float)c.die - (float)c.data.die)) / (float) c.data.die;
+                progress = (total_deaths - ((float)c.die - c.data.die)) / c.data.die;
             }
             if (c.data.challenge > 0)
             {
-                progress = (float)(total_challenges - ((float)c.challenge - (float)c.data.challenge)) / (float) c.data.challenge;
+                progress = (total_challenges - ((float)c.challenge - c.data.challenge)) / c.data.challenge;
             }
             if (c.data.races > 0)
             {
-                progress = (float)(total_races - ((float)c.races - (float)c.data.races)) / (float) c.data.races;
+                progress = (total_races - ((float)c.races - c.data.races)) / c.data.races;
             }
             if (c.data.skillchecks > 0)
             {
-                progress = (float)(total_skillchecks - ((float)c.skillchecks - (float)c.data.skillchecks)) / (float) c.data.skillchecks;
+                progress = (total_skillchecks - ((float)c.skillchecks - c.data.skillchecks)) / c.data.skillchecks;
             }
             if (c.data.good > 0)
             {
-                progress = (float)(total_good - ((float)c.good - (float)c.data.good)) / (float) c.data.good;
+                progress = (total_good - ((float)c.good - c.data.good)) / c.data.good;
             }
             if (c.data.great > 0)
             {
-                progress = (float)(total_great - ((float)c.great - (float)c.data.great)) / (float) c.data.great;
+                progress = (total_great - ((float)c.great - c.data.great)) / c.data.great;
             }
 
             Debug.Log( progress);
@@ -538,7 +538,7 @@ public class PlayerData {
         info["operatingSystem"] = SystemInfo.operatingSystem;
         info["processorType"] = SystemInfo.processorType;
         info["processorCount"] = SystemInfo.processorCount.ToString();
-        info["systemMemorySize"] = (128 * (SystemInfo.systemMemorySize / 128)).ToString(); ;
+        info["systemMemorySize"] = (128 * (SystemInfo.systemMemorySize / 128)).ToString();
         info["graphicsMemorySize"] = (16 * (SystemInfo.graphicsMemorySize / 16)).ToString();
         info["graphicsDeviceName"] = SystemInfo.graphicsDeviceName;
         info["graphicsDeviceVendor"] = SystemInfo.graphicsDeviceVendor;

@@ -27,7 +27,7 @@ public class RandomRaceTrackV3
     private bool Contains(List<Vector3> list, Vector3 point)
     {
         foreach (Vector3 element in list) {
-            if ((double) element.X == (double) point.X && (double) element.Y == (double) point.Y && (double) element.Z == (double) point.Z)
+            if (element.X == point.X && element.Y == point.Y && element.Z == point.Z)
                 return true;
         }
         return false;
@@ -100,7 +100,7 @@ public class RandomRaceTrackV3
             for (int index2 = 1; index2 < height - 1; ++index2)
             {
                 for (int index3 = 4; index3 < depth * step - 4; index3 += step)
-                    map1.Add(new Vector3((float)index1, (float)index2, (float)index3));
+                    map1.Add(new Vector3(index1, index2, index3));
             }
         }
 
@@ -121,9 +121,9 @@ public class RandomRaceTrackV3
                 // waypoints stay apart and at different heights.
                 for (int index2 = 0; index2 < map1.Count; ++index2)
                 {
-                    if ((double)Vector3.Distance(map1[index2], vector3) < (double)(min_distance * scale))
+                    if (Vector3.Distance(map1[index2], vector3) < min_distance * scale)
                         intList.Add(index2);
-                    else if ((double)map1[index2].Y == (double)vector3.Y)
+                    else if (map1[index2].Y == vector3.Y)
                         intList.Add(index2);
                 }
 
@@ -243,9 +243,9 @@ public class RandomRaceTrackV3
             throw new Exception();
         }
 
-        List<Direction3> directions = new List<Direction3>((IEnumerable<Direction3>)this.directions);
+        List<Direction3> directions = new List<Direction3>(this.directions);
         // Try the move that lands closest to end first.
-        directions.Sort((IComparer<Direction3>)new SortByDistance3(tl, end));
+        directions.Sort(new SortByDistance3(tl, end));
 
         foreach (Direction3 direction3 in directions)
         {
@@ -263,8 +263,8 @@ public class RandomRaceTrackV3
                 // the slope. Claiming that whole column keeps other pieces out of its height band.
                 if (direction3.y != 0)
                 {
-                    Vector3 item = new Vector3(tl.X + (float)direction3.x, tl.Y, tl.Z + (float)direction3.z);
-                    Vector3 vector3 = new Vector3(tl.X + (float)direction3.x, tl.Y + (float)direction3.y * 2f, tl.Z + (float)direction3.z);
+                    Vector3 item = new Vector3(tl.X + direction3.x, tl.Y, tl.Z + direction3.z);
+                    Vector3 vector3 = new Vector3(tl.X + direction3.x, tl.Y + direction3.y * 2f, tl.Z + direction3.z);
                     if (!this.Contains(map, item) || !this.Contains(map, vector3))
                     {
                         map.Add(tl + direction3.ToSystemVector());
