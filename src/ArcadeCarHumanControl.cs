@@ -114,7 +114,6 @@ public class ArcadeCarHumanControl : ArcadeCarControl
 
         // Unix epoch, used by TakeScreenshot to allow one shot per whole second.
         epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        double timestamp = (System.DateTime.UtcNow - epochStart).TotalSeconds;
 
 
 
@@ -656,8 +655,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
                 uim.speed.text = s.ToString() +" Km/h";
 
                 //set fuei
-                float f = fuel / fuelMax;
-                uim.progress.value = f;
+                uim.progress.value = fuel / fuelMax;
             }
         }
 

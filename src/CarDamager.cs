@@ -160,10 +160,8 @@ public class CarDamager : MonoBehaviour
                     return;
                 }
 
-                float threshold = impactSpeed;
-                if (ac.GetSpeed() * 3.6f > threshold)
+                if (ac.GetSpeed() * 3.6f > impactSpeed)
                 {
-                    float hitVelocity = ac.GetSpeed();
                     CarDamager damager = other.GetComponent<CarDamager>();
                     if (damager != null)
                     {

@@ -510,11 +510,7 @@ public class GameFlowManager : NetworkBehaviour
     {
         public int Compare(ArcadeCarControl _objA,ArcadeCarControl _objB)
         {
-             
-            int _num1 = _objA.points;
-            int _num2 = _objB.points;
-
-            return _num1.CompareTo(_num2);
+            return _objA.points.CompareTo(_objB.points);
         }
     }
 }
