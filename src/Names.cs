@@ -3,10 +3,6 @@
 /// </summary>
 public class Names
 {
-	public Names()
-	{
-	}
-
 	public enum n_car
     {
 		sunt,

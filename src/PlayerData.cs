@@ -21,8 +21,6 @@ public class ItemData
     public int car_id;
     public List<int> value_alt = new List<int>();
     public bool personal = true;
-
-    public ItemData() { }
 }
 
 /// <summary>
