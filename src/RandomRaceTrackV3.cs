@@ -91,91 +91,91 @@ public class RandomRaceTrackV3
         this.last_direction = null;
         this.split_id = -1;
         this.cross_id = -1;
-        List<Vector3> map1 = new List<Vector3>();
+        List<Vector3> candidates = new List<Vector3>();
 
         // Waypoint candidates keep a four-unit margin in x and z and skip the top and bottom
         // layers. With width 10 and step 2, x runs 4, 6, ... 14.
-        for (int index1 = 4; index1 < width * step - 4; index1 += step)
+        for (int x = 4; x < width * step - 4; x += step)
         {
-            for (int index2 = 1; index2 < height - 1; ++index2)
+            for (int y = 1; y < height - 1; ++y)
             {
-                for (int index3 = 4; index3 < depth * step - 4; index3 += step)
-                    map1.Add(new Vector3(index1, index2, index3));
+                for (int z = 4; z < depth * step - 4; z += step)
+                    candidates.Add(new Vector3(x, y, z));
             }
         }
 
-        List<RandomRaceTrackV2.MapSegment> mapSegmentList1 = new List<RandomRaceTrackV2.MapSegment>();
+        List<RandomRaceTrackV2.MapSegment> points_segments = new List<RandomRaceTrackV2.MapSegment>();
 
-        for (int index1 = 0; index1 < points; ++index1)
+        for (int i = 0; i < points; ++i)
         {
             // If the candidates run out before all points are picked, indexing the empty list
             // throws.
-            Vector3 vector3 = map1[random.Next(map1.Count)];
-            RandomRaceTrackV2.MapSegment mapSegment = new RandomRaceTrackV2.MapSegment((int)vector3.X, (int)vector3.Y, (int)vector3.Z);
-            mapSegmentList1.Add(mapSegment);
-            if (index1 != points - 1)
+            Vector3 point = candidates[random.Next(candidates.Count)];
+            RandomRaceTrackV2.MapSegment mapSegment = new RandomRaceTrackV2.MapSegment((int)point.X, (int)point.Y, (int)point.Z);
+            points_segments.Add(mapSegment);
+            if (i != points - 1)
             {
-                List<int> intList = new List<int>();
+                List<int> toRemove = new List<int>();
 
                 // Drop candidates closer than min_distance * scale or on this waypoint's layer, so
                 // waypoints stay apart and at different heights.
-                for (int index2 = 0; index2 < map1.Count; ++index2)
+                for (int p = 0; p < candidates.Count; ++p)
                 {
-                    if (Vector3.Distance(map1[index2], vector3) < min_distance * scale)
-                        intList.Add(index2);
-                    else if (map1[index2].Y == vector3.Y)
-                        intList.Add(index2);
+                    if (Vector3.Distance(candidates[p], point) < min_distance * scale)
+                        toRemove.Add(p);
+                    else if (candidates[p].Y == point.Y)
+                        toRemove.Add(p);
                 }
 
-                intList.Sort();
+                toRemove.Sort();
 
                 // Removing from the highest index down keeps the remaining indices valid.
-                for (int index2 = intList.Count - 1; index2 >= 0; --index2)
-                    map1.RemoveAt(intList[index2]);
+                for (int j = toRemove.Count - 1; j >= 0; --j)
+                    candidates.RemoveAt(toRemove[j]);
             }
         }
 
         // The full grid, borders included, is the pool of free cells the walks consume.
-        List<Vector3> map2 = new List<Vector3>();
+        List<Vector3> m_points = new List<Vector3>();
 
         for(int x = 0; x < width * step; x+=step) {
     		for (int y = 0; y < height; y++) {
     			for (int z = 0; z < depth * step; z+=step) {
-    				map2.Add(new Vector3(x, y, z));
+    				m_points.Add(new Vector3(x, y, z));
     			}
     		}
         }
 
-        for (int index = 0; index < points; ++index)
+        for (int i = 0; i < points; ++i)
         {
-            RandomRaceTrackV2.MapSegment mapSegment = mapSegmentList1[index];
+            RandomRaceTrackV2.MapSegment mapSegment = points_segments[i];
             // Walks can't pass through or over a waypoint, yet can still finish on one, because
             // reaching end is tested before the free-cell check.
-            foreach (Vector3 vector3 in remove_edge)
-                map2.Remove(mapSegment.ToSystemVector((int)vector3.X * step, (int)vector3.Y, (int)vector3.Z * step));
+            foreach (Vector3 edge in remove_edge)
+                m_points.Remove(mapSegment.ToSystemVector((int)edge.X * step, (int)edge.Y, (int)edge.Z * step));
         }
 
         // Legs run from the last waypoint back to the first. Each appends its end, then its cells
         // back toward its start, so segments stays in one continuous order.
-        for (int index1 = points - 1; index1 > 0; --index1)
-            GeneratePath(mapSegmentList1[index1 - 1], mapSegmentList1[index1], ref map2);
+        for (int i = points - 1; i > 0; --i)
+            GeneratePath(points_segments[i - 1], points_segments[i], ref m_points);
 
         // Mayhem adds a second walk for each leg in the opposite direction instead of closing the
         // loop.
         if (raceType == RandomRaceTrackV2.RaceType.mayhem)
         {
-            for (int index = 0; index < points - 1; ++index)
+            for (int i = 0; i < points - 1; ++i)
             {
                 // split_id marks where the second reverse leg's cells begin.
-                if (index == 1)
+                if (i == 1)
                     split_id = this.segments.Count;
-                GeneratePath(mapSegmentList1[index + 1], mapSegmentList1[index], ref map2, true);
+                GeneratePath(points_segments[i + 1], points_segments[i], ref m_points, true);
             }
         }
         else
         {
             // The closing leg from the last waypoint to the first makes a loop.
-            GeneratePath(mapSegmentList1[mapSegmentList1.Count - 1], mapSegmentList1[0], ref map2);
+            GeneratePath(points_segments[points_segments.Count - 1], points_segments[0], ref m_points);
         }
 
         if (raceType == RandomRaceTrackV2.RaceType.mayhem)
@@ -247,46 +247,46 @@ public class RandomRaceTrackV3
         // Try the move that lands closest to end first.
         directions.Sort(new SortByDistance3(tl, end));
 
-        foreach (Direction3 direction3 in directions)
+        foreach (Direction3 direction in directions)
         {
-            if (tl + direction3.ToSystemVector() == end)
+            if (tl + direction.ToSystemVector() == end)
                 return true;
             // Start and end cells allow only level moves, and the target must be free. A ramp may
             // only be entered or left straight ahead, and a rise can't turn directly into a drop
             // or back.
-            if ((!(tl == start) || direction3.y == 0) && (!(tl == end) || direction3.y == 0) && (this.Contains(map, tl + direction3.ToSystemVector()) && (this.last_direction == null || (this.last_direction.y == 0 || this.last_direction.x == direction3.x && this.last_direction.z == direction3.z) && (this.last_direction.y == 0 || this.last_direction.y != -direction3.y) && (this.last_direction.y != 0 || direction3.y == 0 || this.last_direction.x == direction3.x && this.last_direction.z == direction3.z))))
+            if ((!(tl == start) || direction.y == 0) && (!(tl == end) || direction.y == 0) && (this.Contains(map, tl + direction.ToSystemVector()) && (this.last_direction == null || (this.last_direction.y == 0 || this.last_direction.x == direction.x && this.last_direction.z == direction.z) && (this.last_direction.y == 0 || this.last_direction.y != -direction.y) && (this.last_direction.y != 0 || direction.y == 0 || this.last_direction.x == direction.x && this.last_direction.z == direction.z))))
             {
-                List<Vector3> vector3List = new List<Vector3>();
-                vector3List.Add(tl + direction3.ToSystemVector());
-                map.Remove(tl + direction3.ToSystemVector());
+                List<Vector3> update_points = new List<Vector3>();
+                update_points.Add(tl + direction.ToSystemVector());
+                map.Remove(tl + direction.ToSystemVector());
                 // A ramp also needs the cell ahead at the old height and the one two layers along
                 // the slope. Claiming that whole column keeps other pieces out of its height band.
-                if (direction3.y != 0)
+                if (direction.y != 0)
                 {
-                    Vector3 item = new Vector3(tl.X + direction3.x, tl.Y, tl.Z + direction3.z);
-                    Vector3 vector3 = new Vector3(tl.X + direction3.x, tl.Y + direction3.y * 2f, tl.Z + direction3.z);
-                    if (!this.Contains(map, item) || !this.Contains(map, vector3))
+                    Vector3 ramp1 = new Vector3(tl.X + direction.x, tl.Y, tl.Z + direction.z);
+                    Vector3 ramp2 = new Vector3(tl.X + direction.x, tl.Y + direction.y * 2f, tl.Z + direction.z);
+                    if (!this.Contains(map, ramp1) || !this.Contains(map, ramp2))
                     {
-                        map.Add(tl + direction3.ToSystemVector());
+                        map.Add(tl + direction.ToSystemVector());
                         continue;
                     }
-                    vector3List.Add(item);
-                    map.Remove(item);
-                    vector3List.Add(vector3);
-                    map.Remove(vector3);
+                    update_points.Add(ramp1);
+                    map.Remove(ramp1);
+                    update_points.Add(ramp2);
+                    map.Remove(ramp2);
                 }
                 // Kept so a failed branch can restore the previous heading.
-                Direction3 lastDirection = this.last_direction;
-                this.last_direction = direction3;
-                if (!this.DropSegment(tl + direction3.ToSystemVector(), ref map, end, start, round))
+                Direction3 old_direction = this.last_direction;
+                this.last_direction = direction;
+                if (!this.DropSegment(tl + direction.ToSystemVector(), ref map, end, start, round))
                 {
-                    foreach (Vector3 vector3 in vector3List)
-                        map.Add(vector3);
-                    this.last_direction = lastDirection;
+                    foreach (Vector3 item in update_points)
+                        map.Add(item);
+                    this.last_direction = old_direction;
                 }
                 else
                 {
-                    tl = tl + direction3.ToSystemVector();
+                    tl = tl + direction.ToSystemVector();
                     RandomRaceTrackV2.MapSegment mapSegment = new RandomRaceTrackV2.MapSegment((int)tl.X, (int)tl.Y, (int)tl.Z);
                     this.segments.Add(mapSegment);
                     return true;
