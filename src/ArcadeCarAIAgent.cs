@@ -52,7 +52,7 @@ public class ArcadeCarAIAgent : Agent
         float distTarget = Vector3.Distance(ac.transform.position, localTarget);
 
         // The same two values for the secondary target.
-        float dirRigth2 = Vector3.Dot(dirToSecondaryTarget, ac.transform.right);
+        float dirRight2 = Vector3.Dot(dirToSecondaryTarget, ac.transform.right);
         float distTarget2 = Vector3.Distance(ac.transform.position, secondary);
 
         sensor.AddObservation(dirForward);
@@ -62,7 +62,7 @@ public class ArcadeCarAIAgent : Agent
         sensor.AddObservation(timer);
         sensor.AddObservation(distTarget);
 
-        sensor.AddObservation(dirRigth2);
+        sensor.AddObservation(dirRight2);
         sensor.AddObservation(distTarget2);
 
         sensor.AddObservation(ac.GetSpeed());

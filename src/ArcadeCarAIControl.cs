@@ -80,10 +80,10 @@ public class ArcadeCarAIControl : ArcadeCarControl
     /// </summary>
     private class sort_dir : IComparer<GameObject>
     {
-        public Transform tmp_transform { get; set; }
+        public Transform origin { get; set; }
         int IComparer<GameObject>.Compare(GameObject _objA, GameObject _objB)
         {
-            float value_dir_a = Vector3.Dot((_objA.transform.position - tmp_transform.position), tmp_transform.right);
+            float value_dir_a = Vector3.Dot((_objA.transform.position - origin.position), origin.right);
 
             if (value_dir_a < 0)
             {
@@ -92,7 +92,7 @@ public class ArcadeCarAIControl : ArcadeCarControl
 
             float dirA = value_dir_a;
 
-            value_dir_a = Vector3.Dot((_objB.transform.position - tmp_transform.position), tmp_transform.right);
+            value_dir_a = Vector3.Dot((_objB.transform.position - origin.position), origin.right);
 
             if (value_dir_a < 0)
             {
@@ -107,11 +107,11 @@ public class ArcadeCarAIControl : ArcadeCarControl
 
     private class sort_dist : IComparer<GameObject>
     {
-        public Transform tmp_transform { get; set; }
+        public Transform origin { get; set; }
         int IComparer<GameObject>.Compare(GameObject _objA, GameObject _objB)
         {
-            float distA = Vector3.Distance(tmp_transform.position, _objA.transform.position);
-            float distB = Vector3.Distance(tmp_transform.position, _objB.transform.position);
+            float distA = Vector3.Distance(origin.position, _objA.transform.position);
+            float distB = Vector3.Distance(origin.position, _objB.transform.position);
             return distA.CompareTo(distB);
         }
     }
@@ -124,15 +124,15 @@ public class ArcadeCarAIControl : ArcadeCarControl
     {
         List<GameObject> pl = new List<GameObject>(GameObject.FindGameObjectsWithTag(targetTag));
 
-        sort_dir objB = new sort_dir();
-        sort_dist objC = new sort_dist();
+        sort_dir sortDir = new sort_dir();
+        sort_dist sortDist = new sort_dist();
 
-        objB.tmp_transform = ac.transform;
-        objC.tmp_transform = ac.transform;
+        sortDir.origin = ac.transform;
+        sortDist.origin = ac.transform;
 
         GameObject old_target = target;
 
-        pl.Sort(objB);
+        pl.Sort(sortDir);
 
         // With no tagged objects pl[0] throws, so at least one object must carry targetTag.
         if (pl.Count < 2)
@@ -157,7 +157,7 @@ public class ArcadeCarAIControl : ArcadeCarControl
         // indices 1..5, skipping the first sorted entry.
         pl = pl.GetRange(targets_amount_min_tmp, targets_amount_max_tmp);
 
-        pl.Sort(objC);
+        pl.Sort(sortDist);
         pl.Reverse();
 
         target = pl[0];

@@ -74,7 +74,7 @@ public class ArcadeCarAIRace : ArcadeCarControl {
         // Sorts the shared targets list in place by distance. Null entries rank at 999999 and sink
         // to the end.
         sort_dist sortDist = new sort_dist();
-        sortDist.tmp_transform = ac.transform;
+        sortDist.origin = ac.transform;
         targets.Sort(sortDist);
 
         // The nearest entry may be this car itself, so two are needed to pick a rival.
@@ -144,17 +144,17 @@ public class ArcadeCarAIRace : ArcadeCarControl {
         // Integer step per 50 units of speed: 0 below 50, 1 for 50–99, 2 for 100–149. If the two
         // segments are over 60 apart, it is forced to 4, which means aiming at the secondary
         // segment alone.
-        int tomich = (int)(speed / 50);
+        int mult = (int)(speed / 50);
         if(distance2 > 60)
         {
-            tomich = 4;
+            mult = 4;
         }
-        // Blends the two directions, weighting the near segment by tomich. At 120 km/h tomich is
+        // Blends the two directions, weighting the near segment by mult. At 120 km/h mult is
         // 2, so the aim is (2 × toTarget + toSecondary) / 3. Zero, or an active overwrite, aims
         // straight at the target; above 2, only the secondary segment counts.
-        Vector3 calcsteer = ((dirToMovePosition * tomich + secdirToMovePosition) / (tomich + 1));
-        if(tomich ==0 || overwrite) { calcsteer = dirToMovePosition; }
-        if(tomich > 2) { calcsteer = secdirToMovePosition; }
+        Vector3 calcsteer = ((dirToMovePosition * mult + secdirToMovePosition) / (mult + 1));
+        if(mult ==0 || overwrite) { calcsteer = dirToMovePosition; }
+        if(mult > 2) { calcsteer = secdirToMovePosition; }
         if (debug) {
             if (!overwrite) {
                 Debug.DrawRay(ac.transform.position, calcsteer, Color.green);
@@ -212,7 +212,7 @@ public class ArcadeCarAIRace : ArcadeCarControl {
                 Debug.DrawRay(ac.transform.position, playerPos, Color.yellow);
             }
         }
-        distance = Vector3.Distance((target.transform.position  * tomich + secondary_target.transform.position)/(tomich+1), ac.transform.position);
+        distance = Vector3.Distance((target.transform.position  * mult + secondary_target.transform.position)/(mult+1), ac.transform.position);
         // Lateral offset relative to the distance to the blended aim point. Below 0.1 the car
         // steers straight; above 0.75 with the target ahead it handbrakes.
         steer_test = steer / distance;
@@ -461,35 +461,35 @@ public class ArcadeCarAIRace : ArcadeCarControl {
         }
     }
     /// <summary>
-    /// Orders objects by absolute sideways offset from tmp_transform.
+    /// Orders objects by absolute sideways offset from origin.
     /// </summary>
     private class sort_dir : IComparer<GameObject> {
-        public Transform tmp_transform { get; set; }
+        public Transform origin { get; set; }
         int IComparer<GameObject>.Compare(GameObject _objA, GameObject _objB) {
-            float xA = Vector3.Dot(_objA.transform.position - tmp_transform.position, tmp_transform.right);
+            float xA = Vector3.Dot(_objA.transform.position - origin.position, origin.right);
             if (xA < 0) { xA *= -1; }
             float dirA = xA;
-            xA = Vector3.Dot(_objB.transform.position - tmp_transform.position, tmp_transform.right);
+            xA = Vector3.Dot(_objB.transform.position - origin.position, origin.right);
             if (xA < 0) { xA *= -1; }
             float dirB = xA;
             return dirA.CompareTo(dirB);
         }
     }
     /// <summary>
-    /// Orders objects by distance from tmp_transform; null objects count as 999999 away.
+    /// Orders objects by distance from origin; null objects count as 999999 away.
     /// </summary>
     private class sort_dist : IComparer<GameObject> {
-        public Transform tmp_transform { get; set; }
+        public Transform origin { get; set; }
         int IComparer<GameObject>.Compare(GameObject _objA, GameObject _objB) {
-            float dirA = 999999f;
+            float distA = 999999f;
             if (_objA != null) {
-                dirA = Vector3.Distance(tmp_transform.position, _objA.transform.position);
+                distA = Vector3.Distance(origin.position, _objA.transform.position);
             }
-            float dirB = 999999f;
+            float distB = 999999f;
             if (_objB != null) {
-                dirB = Vector3.Distance(tmp_transform.position, _objB.transform.position);
+                distB = Vector3.Distance(origin.position, _objB.transform.position);
             }
-            return dirA.CompareTo(dirB);
+            return distA.CompareTo(distB);
         }
     }
 }

@@ -36,7 +36,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
     bool saved;
     bool photo_mode;
     GameObject spawned_fx_direction;
-    int track_intex;
+    int track_index;
     bool reverse;
     bool shoot;
     int last_shoot;
@@ -685,7 +685,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
 
 
         // a is the index after the touched segment and wraps to 0 past the end. With 10 segments,
-        // touching segment 9 gives a of 0 and, going forward, track_intex of 1.
+        // touching segment 9 gives a of 0 and, going forward, track_index of 1.
         int a = 0;
         for (int i = 0; i < randomRaceTrack.path.Count; i++)
         {
@@ -694,7 +694,7 @@ public class ArcadeCarHumanControl : ArcadeCarControl
                 a = i + 1;
 
                 // Counts as reverse when the expected index is at least two ahead of a.
-                if (track_intex < a + 2)
+                if (track_index < a + 2)
                 {
                     reverse = false;
                 }
@@ -715,21 +715,21 @@ public class ArcadeCarHumanControl : ArcadeCarControl
 
                 if (!reverse)
                 {
-                    track_intex = a + 1;
+                    track_index = a + 1;
                 }
                 else
                 {
-                    track_intex = a - 1;
+                    track_index = a - 1;
                 }
 
                 //corner cases
-                if (track_intex > randomRaceTrack.path.Count - 1)
+                if (track_index > randomRaceTrack.path.Count - 1)
                 {
-                    track_intex = 0;
+                    track_index = 0;
                 }
-                if (track_intex == -1)
+                if (track_index == -1)
                 {
-                    track_intex = randomRaceTrack.path.Count - 1;
+                    track_index = randomRaceTrack.path.Count - 1;
                 }
 
 

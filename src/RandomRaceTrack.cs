@@ -103,14 +103,13 @@ public static class Extension
     }
 
     /// <summary>
-    /// The type parameter named Direction hides the class. The cast succeeds only when it is the
-    /// Direction class, otherwise it throws at run time. The result is a sort, not random, and
-    /// equal distances come back in no fixed order.
+    /// The cast succeeds only when T is the Direction class, otherwise it throws at run time. The
+    /// result is a sort, not random, and equal distances come back in no fixed order.
     /// </summary>
-    public static void ShuffleDistance<Direction>(this IList<Direction> list, RandomRaceTrackV2.MapSegment current, RandomRaceTrackV2.MapSegment finish)
+    public static void ShuffleDistance<T>(this IList<T> list, RandomRaceTrackV2.MapSegment current, RandomRaceTrackV2.MapSegment finish)
     {
-        var res = new List<Direction>(list);
-        res.Sort((IComparer<Direction>)(object)new SortByDistance(current, finish));
+        var res = new List<T>(list);
+        res.Sort((IComparer<T>)(object)new SortByDistance(current, finish));
         list.Clear();
         list.AddRange(res);
     }

@@ -237,11 +237,11 @@ public class RandomRaceTrackV2 : NetworkBehaviour
             // 4 threads and seed 1000 they use 1000 to 1003. The copy into local_seed keeps each
             // lambda from capturing the changing loop variable.
             int local_seed = seed + i;
-            var test = new RandomRaceTrackV3();
-            var s = new Thread(() => test.Generate(width, height, depth, step, points, scale,min_distance,local_seed,raceType));
-            s.Start();
-            t_pool.Add(s);
-            r_pool.Add(test);
+            var generator = new RandomRaceTrackV3();
+            var thread = new Thread(() => generator.Generate(width, height, depth, step, points, scale,min_distance,local_seed,raceType));
+            thread.Start();
+            t_pool.Add(thread);
+            r_pool.Add(generator);
         }
     }
 
