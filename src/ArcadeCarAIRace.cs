@@ -105,9 +105,7 @@ public class ArcadeCarAIRace : ArcadeCarControl {
         if (track_intex > randomRaceTrack.path.Count - 1) {
             track_intex = 0;
         }
-        if (((randomRaceTrack != null))
-                        && (randomRaceTrack.path.Count > track_intex)
-                        ) {
+        if (randomRaceTrack != null && randomRaceTrack.path.Count > track_intex) {
             target = randomRaceTrack.path[track_intex].gameObject;
         }
     }

@@ -586,14 +586,14 @@ public class ArcadeCarHumanControl : ArcadeCarControl
 
                         if (mode != 3)
                         {
-                            Networkfuel = fuel - Time.deltaTime / (fuel_regen_modif);
+                            Networkfuel = fuel - Time.deltaTime / fuel_regen_modif;
                         }
 
                         // Parkour drains on top of the normal drain, so outside mode 3 it drains
                         // twice as fast.
                         if (randomRaceTrack.raceType == RandomRaceTrackV2.RaceType.parkour)
                         {
-                            Networkfuel = fuel - Time.deltaTime / (fuel_regen_modif);
+                            Networkfuel = fuel - Time.deltaTime / fuel_regen_modif;
                         }
 
                     }

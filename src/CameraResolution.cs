@@ -34,8 +34,8 @@ public class CameraResolution : MonoBehaviour
         }
 
         // resolution_scaling is a percent: 1920×1080 at 75 gives 1440×810.
-        float rw = (float) p_width * (gameData.gameSettings.resolution_scaling / 100.0f);
-        float rh = (float) p_height * (gameData.gameSettings.resolution_scaling / 100.0f);
+        float rw = p_width * (gameData.gameSettings.resolution_scaling / 100.0f);
+        float rh = p_height * (gameData.gameSettings.resolution_scaling / 100.0f);
         GetComponent<Camera>().targetTexture = new RenderTexture((int) rw, (int)rh, 24);
         rawImage.texture = GetComponent<Camera>().targetTexture;
     }

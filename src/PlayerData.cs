@@ -168,7 +168,7 @@ public class PlayerData {
     public Equip equiped = new Equip();
     public List<ItemData> items = new List<ItemData>();
     public List<ItemData> rewards = new List<ItemData>();
-    public List < ChallengeData> challenges = new List< ChallengeData>();
+    public List<ChallengeData> challenges = new List<ChallengeData>();
 
     public int bots_level;
 
