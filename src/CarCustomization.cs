@@ -69,22 +69,22 @@ public class CarCustomization : MonoBehaviour
     {
         if (car_back.Count > 0)
         {
-            car_back[part_back > -1 && part_back < car_back.Count ? part_back : 0].SetActive(true);
+            car_back[PartOrFirst(part_back, car_back)].SetActive(true);
         }
 
         if (car_front.Count > 0)
         {
-            car_front[part_front > -1 && part_front < car_front.Count ? part_front : 0].SetActive(true);
+            car_front[PartOrFirst(part_front, car_front)].SetActive(true);
         }
 
         if (car_midle.Count > 0)
         {
-            car_midle[part_midle > -1 && part_midle < car_midle.Count ? part_midle : 0].SetActive(true);
+            car_midle[PartOrFirst(part_midle, car_midle)].SetActive(true);
         }
 
         if (car_base.Count > 0)
         {
-            car_base[part_base > -1 && part_base < car_base.Count ? part_base : 0].SetActive(true);
+            car_base[PartOrFirst(part_base, car_base)].SetActive(true);
         }
 
         effects.SetActive(true);
@@ -99,26 +99,31 @@ public class CarCustomization : MonoBehaviour
 	    }
     }
 
+    static int PartOrFirst(int part, List<GameObject> parts)
+    {
+        return part > -1 && part < parts.Count ? part : 0;
+    }
+
     public void Hide()
     {
         if (car_back.Count > 0)
         {
-            car_back[part_back > -1 && part_back < car_back.Count ? part_back : 0].SetActive(false);
+            car_back[PartOrFirst(part_back, car_back)].SetActive(false);
         }
 
         if (car_front.Count > 0)
         {
-            car_front[part_front > -1 && part_front < car_front.Count ? part_front : 0].SetActive(false);
+            car_front[PartOrFirst(part_front, car_front)].SetActive(false);
         }
 
         if (car_midle.Count > 0)
         {
-            car_midle[part_midle > -1 && part_midle < car_midle.Count ? part_midle : 0].SetActive(false);
+            car_midle[PartOrFirst(part_midle, car_midle)].SetActive(false);
         }
 
         if (car_base.Count > 0)
         {
-            car_base[part_base > -1 && part_base < car_base.Count ? part_base : 0].SetActive(false);
+            car_base[PartOrFirst(part_base, car_base)].SetActive(false);
         }
 
         effects.SetActive(false);
