@@ -144,6 +144,31 @@ public class CarTests : GameTest
         }
     }
 
+    [Fact]
+    public void ARacingBotRespawnedOnACornerGetsOnToTheNextSegment()
+    {
+        Place(StartRace().ac, new Vector3(1000, 0, 1000));
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        Find<GameFlowManager>().points_limit = float.MaxValue;
+        RandomRaceTrackV3 generated = new RandomRaceTrackV3();
+        generated.Generate(track.width, track.height, track.depth, track.step, track.points, track.scale, track.min_distance, 1700, RandomRaceTrackV2.RaceType.race);
+        typeof(RandomRaceTrackV2).GetMethod("LoadTrackFromString", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(track, new object[] { "{\"segments\" : [" + string.Join(",", generated.segments) + "],\"overwrite\" : [],\"cross_id\" : -1,\"split_id\" : -1}" });
+        ArcadeCarAIRace bot = Object.FindObjectsOfType<ArcadeCarAIRace>().First(b => b.ac != null);
+        bot.OnDeath(null);
+        Engine.Step();
+        // A corner that turns back: the car spawned there faces its next segment, not across the tile.
+        int n = track.path.Count;
+        int corner = Enumerable.Range(0, n).First(i => track.path[i].corner && Vector3.Distance(track.path[(i + n - 1) % n].ToVector(), track.path[(i + 2) % n].ToVector()) < 3);
+        bot.force_spawn = track.path[corner].gameObject;
+        bot.track_intex = (corner + 1) % n;
+        GameObject past = track.path[(corner + 2) % n].gameObject;
+        for (int step = 0; step < 500 && bot.force_spawn != past; step++)
+        {
+            Engine.Step();
+        }
+        Assert.Equal(past, bot.force_spawn);
+    }
+
     [Theory]
     [InlineData(typeof(ArcadeCarAIControl))]
     [InlineData(typeof(ArcadeCarAILearn))]
