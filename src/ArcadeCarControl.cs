@@ -281,7 +281,7 @@ public class ArcadeCarControl : NetworkBehaviour
         if (path != null && path.Count > 1)
         {
             int i = path.FindIndex(s => s.gameObject == at) + path.Count;
-            Vector3 ahead = path[(i + 1) % path.Count].gameObject.transform.position - at.transform.position;
+            Vector3 ahead = path[(i + 1) % path.Count].gameObject.transform.position - at.transform.position + (path[(i - 1) % path.Count].gameObject.transform.position - at.transform.position) * 0.5f;
             ahead.y = 0;
             if (ahead != Vector3.zero)
             {

@@ -156,7 +156,7 @@ public class CarTests : GameTest
         ArcadeCarAIRace bot = Object.FindObjectsOfType<ArcadeCarAIRace>().First(b => b.ac != null);
         bot.OnDeath(null);
         Engine.Step();
-        // A corner that turns back: the car spawned there faces its next segment, not across the tile.
+        // A corner that turns back: the car spawned there faces its next segment, turned a little toward the previous one, not across the tile.
         int n = track.path.Count;
         int corner = Enumerable.Range(0, n).First(i => track.path[i].corner && Vector3.Distance(track.path[(i + n - 1) % n].ToVector(), track.path[(i + 2) % n].ToVector()) < 3);
         bot.force_spawn = track.path[corner].gameObject;
@@ -167,6 +167,31 @@ public class CarTests : GameTest
             Engine.Step();
         }
         Assert.Equal(past, bot.force_spawn);
+    }
+
+    [Fact]
+    public void AReverseLearningBotSpawnedOnACornerGetsPastThePreviousSegment()
+    {
+        Place(StartRace(typeof(ArcadeCarAILearn)).ac, new Vector3(1000, 0, 1000));
+        Find<GameFlowManager>().points_limit = float.MaxValue;
+        RandomRaceTrackV2 track = Find<RandomRaceTrackV2>();
+        int n = track.path.Count;
+        int corner = Enumerable.Range(2, n - 2).First(i => track.path[i].corner);
+        ArcadeCarAILearn bot = Object.FindObjectsOfType<ArcadeCarAILearn>().First(b => b.ac != null);
+        bot.respawn_delay = 0;
+        bot.OnDeath(null);
+        bot.force_spawn = track.path[corner].gameObject;
+        Engine.Step();
+        // The next step spawns a car that, as a first car driving in reverse, takes the segment
+        // before the corner as its first target.
+        bot.reverse = bot.agent.reverse = true;
+        bot.agent.target = null;
+        int past = corner - 2;
+        for (int step = 0; step < 250 && bot.agent.path_index != past; step++)
+        {
+            Engine.Step();
+        }
+        Assert.Equal(past, bot.agent.path_index);
     }
 
     [Theory]
